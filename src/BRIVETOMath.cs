@@ -1,9 +1,8 @@
 using System;
 using UnityEngine;
 
-public class BRIVETOMath
+public static class BRIVETOMath
 {
-	public BRIVETOMath () {}
 
 	/// <summary>
 	/// Uniform Catmull-Rom: returns v1 at t = 0 and v2 at t = 1. v0 and v3 only shape the tangents.
@@ -135,18 +134,18 @@ public class BRIVETOMath
 		return Vector3.Slerp(p0,p1,uv.x);
 	}
 
-	public static Vector2 ToVector2 (Vector3 v)
+	public static Vector2 ToVector2 (this Vector3 v)
 	{
 		// Projects onto the XZ plane and drops y.
 		return new Vector2(v.x, v.z);
 	}
 
-	public static Vector3 ToVector3 (Vector2 v)
+	public static Vector3 ToVector3 (this Vector2 v)
 	{
 		return ToVector3(v, 0.0f);
 	}
 
-	public static Vector3 ToVector3 (Vector2 v, float y)
+	public static Vector3 ToVector3 (this Vector2 v, float y)
 	{
 		return new Vector3(v.x, y, v.y);
 	}

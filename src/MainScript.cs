@@ -1121,7 +1121,7 @@ public class MainScript : Photon.MonoBehaviour
             // other walls reflect v scaled by bounceVPercent.
             if (wall.ProjectUp(MainScript.delta, ref NextPosition))
             {
-                if (wall._Type == Wall.TYPE_BOUNCE || wall._Type == Wall.TYPE_BOUNCE_RED)
+                if (wall._Type == Wall.WT_BUMPER_WHITE || wall._Type == Wall.WT_BUMPER_BLUE)
                 {
                     status = CCN_BOUNCE;
                     BounceNormal = wall.BeginRight;

@@ -435,7 +435,7 @@ public class Track2Generator {
 			Vector3 FrontEnd = new Vector3 (0, 0, (zsl * percentB) - (zsl / 2f));
 			Vector3 offset = Vector3.up * Height;
 			TrackSegment NewSegment = new TrackSegment ();
-			NewSegment.Type = SegmentType.StartLine;
+			NewSegment.Type = TrackSegment.TS2_START;
 			NewSegment.AITargetPercent = 0.5f;
 			NewSegment.SegmentStart = (z == 0);
 			NewSegment.SegmentEnd = ((z + 1) == zs);
@@ -461,11 +461,11 @@ public class Track2Generator {
 			}
 			if (WallFlip) {
 				// Both sides use the same wall enum. Each side then picks its own cap flags below.
-				NewSegment._WallLeft._Type = StartWallType.HighLeftWall;
-				NewSegment._WallRight._Type = StartWallType.HighLeftWall;
+				NewSegment._WallLeft._Type = Wall.WT_SOLID_RED;
+				NewSegment._WallRight._Type = Wall.WT_SOLID_RED;
 			} else {
-				NewSegment._WallLeft._Type = StartWallType.LowLeftWall;
-				NewSegment._WallRight._Type = StartWallType.LowLeftWall;
+				NewSegment._WallLeft._Type = Wall.WT_SOLID_WHITE;
+				NewSegment._WallRight._Type = Wall.WT_SOLID_WHITE;
 			}
 			if (z == 0) {
 				NewSegment._WallLeft.StartCap = true;
@@ -497,7 +497,7 @@ public class Track2Generator {
         bool WallFlip = false;
         // Continues the wall alternation. Because WallFlip is flipped before the first row, a high
         // last wall upstream makes this chunk's first row low.
-        if (EndTrackSegment._WallLeft._Type == StartWallType.HighLeftWall || EndTrackSegment._WallLeft._Type == StartWallType.HighRightWall) {
+        if (EndTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || EndTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE) {
             WallFlip = true;
         }
         int zs = 45;
@@ -519,7 +519,7 @@ public class Track2Generator {
             Vector3 FrontStart = StartingPoint + z_dir * (zsl * percentA);
             Vector3 FrontEnd = StartingPoint + z_dir * (zsl * percentB);
             TrackSegment NewSegment = new TrackSegment();
-            NewSegment.Type = SegmentType.Straight;
+            NewSegment.Type = TrackSegment.TS2_STRAIGHT;
             NewSegment.AITargetPercent = 0.5f;
             NewSegment.SegmentStart = (z == 0);
             NewSegment.SegmentEnd = ((z + 1) == zs);
@@ -550,19 +550,19 @@ public class Track2Generator {
             // Both branches set the same fenced walls. The end rows are then overridden with
             // alternating walls and full caps.
             if (WallFlip) {
-                NewSegment._WallLeft._Type = StartWallType.FencedLeft;
-                NewSegment._WallRight._Type = StartWallType.FencedRight;
+                NewSegment._WallLeft._Type = Wall.WT_OPEN_LEFT;
+                NewSegment._WallRight._Type = Wall.WT_OPEN_RIGHT;
             } else {
-                NewSegment._WallLeft._Type = StartWallType.FencedLeft;
-                NewSegment._WallRight._Type = StartWallType.FencedRight;
+                NewSegment._WallLeft._Type = Wall.WT_OPEN_LEFT;
+                NewSegment._WallRight._Type = Wall.WT_OPEN_RIGHT;
             }
             if (z == 0 || z == (zs - 1)) {
                 if (WallFlip) {
-                    NewSegment._WallLeft._Type = StartWallType.HighLeftWall;
-                    NewSegment._WallRight._Type = StartWallType.HighLeftWall;
+                    NewSegment._WallLeft._Type = Wall.WT_SOLID_RED;
+                    NewSegment._WallRight._Type = Wall.WT_SOLID_RED;
                 } else {
-                    NewSegment._WallLeft._Type = StartWallType.LowLeftWall;
-                    NewSegment._WallRight._Type = StartWallType.LowLeftWall;
+                    NewSegment._WallLeft._Type = Wall.WT_SOLID_WHITE;
+                    NewSegment._WallRight._Type = Wall.WT_SOLID_WHITE;
                 }
                 NewSegment._WallLeft.StartCap = NewSegment._WallLeft.EndCap = true;
                 NewSegment._WallRight.StartCap = NewSegment._WallRight.EndCap = true;
@@ -589,7 +589,7 @@ public class Track2Generator {
         LastChunk.Next = Chunk;
 
         bool WallFlip = false;
-        if (EndTrackSegment._WallLeft._Type == StartWallType.HighLeftWall || EndTrackSegment._WallLeft._Type == StartWallType.HighRightWall) {
+        if (EndTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || EndTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE) {
             WallFlip = true;
         }
         int zs = 45;
@@ -627,7 +627,7 @@ public class Track2Generator {
 
             TrackSegment NewSegment = new TrackSegment();
             NewSegment.AITargetPercent = 0.5f;
-            NewSegment.Type = SegmentType.RightSwerve;
+            NewSegment.Type = TrackSegment.TS2_R1;
             NewSegment.SegmentStart = (z == 0);
             NewSegment.SegmentEnd = ((z + 1) == zs);
             NewSegment.Difficulty = 0;
@@ -675,14 +675,14 @@ public class Track2Generator {
             // A row that contains a boost pad gets fenced walls in place of the high/low
             // alternation.
             if (hasSpeedUp) {
-                NewSegment._WallLeft._Type = StartWallType.Fenced;
-                NewSegment._WallRight._Type = StartWallType.Fenced;
+                NewSegment._WallLeft._Type = Wall.WT_NONE;
+                NewSegment._WallRight._Type = Wall.WT_NONE;
             } else if (WallFlip) {
-                NewSegment._WallLeft._Type = StartWallType.HighLeftWall;
-                NewSegment._WallRight._Type = StartWallType.HighLeftWall;
+                NewSegment._WallLeft._Type = Wall.WT_SOLID_RED;
+                NewSegment._WallRight._Type = Wall.WT_SOLID_RED;
             } else {
-                NewSegment._WallLeft._Type = StartWallType.LowLeftWall;
-                NewSegment._WallRight._Type = StartWallType.LowLeftWall;
+                NewSegment._WallLeft._Type = Wall.WT_SOLID_WHITE;
+                NewSegment._WallRight._Type = Wall.WT_SOLID_WHITE;
             }
             // Every row is capped at both ends, so the start and end cap checks below add nothing
             // new.
@@ -716,7 +716,7 @@ public class Track2Generator {
 		LastChunk.Next = Chunk;
 		
 		bool WallFlip = false;
-		if (EndTrackSegment._WallLeft._Type == StartWallType.HighLeftWall || EndTrackSegment._WallLeft._Type == StartWallType.HighRightWall) {
+		if (EndTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || EndTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE) {
 			WallFlip = true;
 		}
 		int zs = 45;
@@ -751,7 +751,7 @@ public class Track2Generator {
 			// The AI target slides from 0.85 on the first row to about 0.16 on the last, following
 			// the shifted lanes.
 			NewSegment.AITargetPercent = (-0.7f)*percentA + 0.85f;
-			NewSegment.Type = SegmentType.RSwerve2;
+			NewSegment.Type = TrackSegment.TS2_R2;
 			NewSegment.SegmentStart = (z == 0);
 			NewSegment.SegmentEnd = ((z+1) == zs);
 			NewSegment.Difficulty = 0;
@@ -773,11 +773,11 @@ public class Track2Generator {
 				NewSegment.AddSegment(info);
 			}
 			if (WallFlip) {
-				NewSegment._WallLeft._Type = StartWallType.HighLeftWall;
-				NewSegment._WallRight._Type = StartWallType.HighLeftWall;
+				NewSegment._WallLeft._Type = Wall.WT_SOLID_RED;
+				NewSegment._WallRight._Type = Wall.WT_SOLID_RED;
 			} else {
-				NewSegment._WallLeft._Type = StartWallType.LowLeftWall;
-				NewSegment._WallRight._Type = StartWallType.LowLeftWall;
+				NewSegment._WallLeft._Type = Wall.WT_SOLID_WHITE;
+				NewSegment._WallRight._Type = Wall.WT_SOLID_WHITE;
 			}
 			if (z == 0) {
 				NewSegment._WallLeft.StartCap = true;
@@ -807,7 +807,7 @@ public class Track2Generator {
 		LastChunk.Next = Chunk;
 		
 		bool WallFlip = false;
-		if (EndTrackSegment._WallLeft._Type == StartWallType.HighLeftWall || EndTrackSegment._WallLeft._Type == StartWallType.HighRightWall) {
+		if (EndTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || EndTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE) {
 			WallFlip = true;
 		}
 		int zs = 45;
@@ -841,7 +841,7 @@ public class Track2Generator {
 			TrackSegment NewSegment = new TrackSegment();
 			// The AI target rises from 0.25 to about 0.74 over the 45 rows.
 			NewSegment.AITargetPercent = 0.5f*percentA + 0.25f;
-			NewSegment.Type = SegmentType.LeftSwerve;
+			NewSegment.Type = TrackSegment.TS2_L1;
 			NewSegment.SegmentStart = (z == 0);
 			NewSegment.SegmentEnd = ((z+1) == zs);
 			NewSegment.Difficulty = 0;
@@ -863,11 +863,11 @@ public class Track2Generator {
 				NewSegment.AddSegment(info);
 			}
 			if (WallFlip) {
-				NewSegment._WallLeft._Type = StartWallType.HighLeftWall;
-				NewSegment._WallRight._Type = StartWallType.HighLeftWall;
+				NewSegment._WallLeft._Type = Wall.WT_SOLID_RED;
+				NewSegment._WallRight._Type = Wall.WT_SOLID_RED;
 			} else {
-				NewSegment._WallLeft._Type = StartWallType.LowLeftWall;
-				NewSegment._WallRight._Type = StartWallType.LowLeftWall;
+				NewSegment._WallLeft._Type = Wall.WT_SOLID_WHITE;
+				NewSegment._WallRight._Type = Wall.WT_SOLID_WHITE;
 			}
 			if (z == 0) {
 				NewSegment._WallLeft.StartCap = true;
@@ -897,7 +897,7 @@ public class Track2Generator {
 		LastChunk.Next = Chunk;
 		
 		bool WallFlip = false;
-		if (EndTrackSegment._WallLeft._Type == StartWallType.HighLeftWall || EndTrackSegment._WallLeft._Type == StartWallType.HighRightWall) {
+		if (EndTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || EndTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE) {
 			WallFlip = true;
 		}
 		int zs = 45;
@@ -931,7 +931,7 @@ public class Track2Generator {
 			TrackSegment NewSegment = new TrackSegment();
 			// The AI target rises from 0.15 to about 0.84.
 			NewSegment.AITargetPercent = 0.7f*percentA + 0.15f;
-			NewSegment.Type = SegmentType.LSwerve2;
+			NewSegment.Type = TrackSegment.TS2_L2;
 			NewSegment.SegmentStart = (z == 0);
 			NewSegment.SegmentEnd = ((z+1) == zs);
 			NewSegment.Difficulty = 0;
@@ -955,11 +955,11 @@ public class Track2Generator {
 				NewSegment.AddSegment(info);
 			}
 			if (WallFlip) {
-				NewSegment._WallLeft._Type = StartWallType.HighLeftWall;
-				NewSegment._WallRight._Type = StartWallType.HighLeftWall;
+				NewSegment._WallLeft._Type = Wall.WT_SOLID_RED;
+				NewSegment._WallRight._Type = Wall.WT_SOLID_RED;
 			} else {
-				NewSegment._WallLeft._Type = StartWallType.LowLeftWall;
-				NewSegment._WallRight._Type = StartWallType.LowLeftWall;
+				NewSegment._WallLeft._Type = Wall.WT_SOLID_WHITE;
+				NewSegment._WallRight._Type = Wall.WT_SOLID_WHITE;
 			}
 			if (z == 0) {
 				NewSegment._WallLeft.StartCap = true;
@@ -1010,12 +1010,12 @@ public class Track2Generator {
         // Starts the opposite way to straights because the toggle here comes after the walls are
         // set. A high upstream wall still leads to a low first row.
         bool WallFlip = true;
-        if (EndTrackSegment._WallLeft._Type == StartWallType.HighLeftWall || EndTrackSegment._WallLeft._Type == StartWallType.HighRightWall) {
+        if (EndTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || EndTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE) {
             WallFlip = false;
         }
         for (int x = 0; x < xs; x++) {
             TrackSegment NewSegment = new TrackSegment();
-            NewSegment.Type = SegmentType.Turn90_1;
+            NewSegment.Type = TrackSegment.TS2_90_1;
             NewSegment.AITargetPercent = 0.75f;
             NewSegment.SegmentStart = (x == 0);
             NewSegment.SegmentEnd = ((x + 1) == xs);
@@ -1056,11 +1056,11 @@ public class Track2Generator {
                 NewSegment.AddSegment(info);
             }
             if (WallFlip) {
-                NewSegment._WallLeft._Type = StartWallType.HighRightWall;
-                NewSegment._WallRight._Type = StartWallType.HighRightWall;
+                NewSegment._WallLeft._Type = Wall.WT_BUMPER_BLUE;
+                NewSegment._WallRight._Type = Wall.WT_BUMPER_BLUE;
             } else {
-                NewSegment._WallLeft._Type = StartWallType.LowRightWall;
-                NewSegment._WallRight._Type = StartWallType.LowRightWall;
+                NewSegment._WallLeft._Type = Wall.WT_BUMPER_WHITE;
+                NewSegment._WallRight._Type = Wall.WT_BUMPER_WHITE;
             }
             WallFlip = !WallFlip;
             if (x == 0) {
@@ -1103,12 +1103,12 @@ public class Track2Generator {
         Vector3 segmentLine1 = xLine * segmentOffset;
 
         bool WallFlip = true;
-        if (EndTrackSegment._WallLeft._Type == StartWallType.HighLeftWall || EndTrackSegment._WallLeft._Type == StartWallType.HighRightWall) {
+        if (EndTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || EndTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE) {
             WallFlip = false;
         }
         for (int x = 0; x < xs; x++) {
             TrackSegment NewSegment = new TrackSegment();
-            NewSegment.Type = SegmentType.Turn90_2;
+            NewSegment.Type = TrackSegment.TS2_90_2;
             NewSegment.AITargetPercent = 0.5f;
             NewSegment.SegmentStart = (x == 0);
             NewSegment.SegmentEnd = ((x + 1) == xs);
@@ -1144,11 +1144,11 @@ public class Track2Generator {
                 NewSegment.AddSegment(info);
             }
             if (WallFlip) {
-                NewSegment._WallLeft._Type = StartWallType.HighRightWall;
-                NewSegment._WallRight._Type = StartWallType.HighRightWall;
+                NewSegment._WallLeft._Type = Wall.WT_BUMPER_BLUE;
+                NewSegment._WallRight._Type = Wall.WT_BUMPER_BLUE;
             } else {
-                NewSegment._WallLeft._Type = StartWallType.LowRightWall;
-                NewSegment._WallRight._Type = StartWallType.LowRightWall;
+                NewSegment._WallLeft._Type = Wall.WT_BUMPER_WHITE;
+                NewSegment._WallRight._Type = Wall.WT_BUMPER_WHITE;
             }
             WallFlip = !WallFlip;
             if (x == 0) {
@@ -1192,12 +1192,12 @@ public class Track2Generator {
         Vector3 segmentLine1 = xLine * segmentOffset;
 
         bool WallFlip = true;
-        if (EndTrackSegment._WallLeft._Type == StartWallType.HighLeftWall || EndTrackSegment._WallLeft._Type == StartWallType.HighRightWall) {
+        if (EndTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || EndTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE) {
             WallFlip = false;
         }
         for (int x = 0; x < xs; x++) {
             TrackSegment NewSegment = new TrackSegment();
-            NewSegment.Type = SegmentType.RUpSwerve;
+            NewSegment.Type = TrackSegment.TS2_90_3;
             NewSegment.AITargetPercent = 0.5f;
             NewSegment.SegmentStart = (x == 0);
             NewSegment.SegmentEnd = ((x + 1) == xs);
@@ -1233,11 +1233,11 @@ public class Track2Generator {
                 NewSegment.AddSegment(info);
             }
             if (WallFlip) {
-                NewSegment._WallLeft._Type = StartWallType.HighRightWall;
-                NewSegment._WallRight._Type = StartWallType.HighRightWall;
+                NewSegment._WallLeft._Type = Wall.WT_BUMPER_BLUE;
+                NewSegment._WallRight._Type = Wall.WT_BUMPER_BLUE;
             } else {
-                NewSegment._WallLeft._Type = StartWallType.LowRightWall;
-                NewSegment._WallRight._Type = StartWallType.LowRightWall;
+                NewSegment._WallLeft._Type = Wall.WT_BUMPER_WHITE;
+                NewSegment._WallRight._Type = Wall.WT_BUMPER_WHITE;
             }
             WallFlip = !WallFlip;
             if (x == 0) {
@@ -1282,12 +1282,12 @@ public class Track2Generator {
         Vector3 segmentLine1 = xLine * segmentOffset;
 
         bool WallFlip = true;
-        if (EndTrackSegment._WallLeft._Type == StartWallType.HighLeftWall || EndTrackSegment._WallLeft._Type == StartWallType.HighRightWall) {
+        if (EndTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || EndTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE) {
             WallFlip = false;
         }
         for (int x = 0; x < xs; x++) {
             TrackSegment NewSegment = new TrackSegment();
-            NewSegment.Type = SegmentType.Turn90_1;
+            NewSegment.Type = TrackSegment.TS2_90_1;
             NewSegment.AITargetPercent = 0.25f;
             NewSegment.SegmentStart = (x == 0);
             NewSegment.SegmentEnd = ((x + 1) == xs);
@@ -1327,11 +1327,11 @@ public class Track2Generator {
                 NewSegment.AddSegment(info);
             }
             if (WallFlip) {
-                NewSegment._WallLeft._Type = StartWallType.HighRightWall;
-                NewSegment._WallRight._Type = StartWallType.HighRightWall;
+                NewSegment._WallLeft._Type = Wall.WT_BUMPER_BLUE;
+                NewSegment._WallRight._Type = Wall.WT_BUMPER_BLUE;
             } else {
-                NewSegment._WallLeft._Type = StartWallType.LowRightWall;
-                NewSegment._WallRight._Type = StartWallType.LowRightWall;
+                NewSegment._WallLeft._Type = Wall.WT_BUMPER_WHITE;
+                NewSegment._WallRight._Type = Wall.WT_BUMPER_WHITE;
             }
             WallFlip = !WallFlip;
             if (x == 0) {
@@ -1375,12 +1375,12 @@ public class Track2Generator {
         Vector3 segmentLine1 = xLine * segmentOffset;
 
         bool WallFlip = true;
-        if (EndTrackSegment._WallLeft._Type == StartWallType.HighLeftWall || EndTrackSegment._WallLeft._Type == StartWallType.HighRightWall) {
+        if (EndTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || EndTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE) {
             WallFlip = false;
         }
         for (int x = 0; x < xs; x++) {
             TrackSegment NewSegment = new TrackSegment();
-            NewSegment.Type = SegmentType.Turn90_2;
+            NewSegment.Type = TrackSegment.TS2_90_2;
             NewSegment.AITargetPercent = 0.5f;
             NewSegment.SegmentStart = (x == 0);
             NewSegment.SegmentEnd = ((x + 1) == xs);
@@ -1416,11 +1416,11 @@ public class Track2Generator {
                 NewSegment.AddSegment(info);
             }
             if (WallFlip) {
-                NewSegment._WallLeft._Type = StartWallType.HighRightWall;
-                NewSegment._WallRight._Type = StartWallType.HighRightWall;
+                NewSegment._WallLeft._Type = Wall.WT_BUMPER_BLUE;
+                NewSegment._WallRight._Type = Wall.WT_BUMPER_BLUE;
             } else {
-                NewSegment._WallLeft._Type = StartWallType.LowRightWall;
-                NewSegment._WallRight._Type = StartWallType.LowRightWall;
+                NewSegment._WallLeft._Type = Wall.WT_BUMPER_WHITE;
+                NewSegment._WallRight._Type = Wall.WT_BUMPER_WHITE;
             }
             WallFlip = !WallFlip;
             if (x == 0) {
@@ -1464,12 +1464,12 @@ public class Track2Generator {
         Vector3 segmentLine1 = xLine * segmentOffset;
 
         bool WallFlip = true;
-        if (EndTrackSegment._WallLeft._Type == StartWallType.HighLeftWall || EndTrackSegment._WallLeft._Type == StartWallType.HighRightWall) {
+        if (EndTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || EndTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE) {
             WallFlip = false;
         }
         for (int x = 0; x < xs; x++) {
             TrackSegment NewSegment = new TrackSegment();
-            NewSegment.Type = SegmentType.RUpSwerve;
+            NewSegment.Type = TrackSegment.TS2_90_3;
             NewSegment.AITargetPercent = 0.5f;
             NewSegment.SegmentStart = (x == 0);
             NewSegment.SegmentEnd = ((x + 1) == xs);
@@ -1505,11 +1505,11 @@ public class Track2Generator {
                 NewSegment.AddSegment(info);
             }
             if (WallFlip) {
-                NewSegment._WallLeft._Type = StartWallType.HighRightWall;
-                NewSegment._WallRight._Type = StartWallType.HighRightWall;
+                NewSegment._WallLeft._Type = Wall.WT_BUMPER_BLUE;
+                NewSegment._WallRight._Type = Wall.WT_BUMPER_BLUE;
             } else {
-                NewSegment._WallLeft._Type = StartWallType.LowRightWall;
-                NewSegment._WallRight._Type = StartWallType.LowRightWall;
+                NewSegment._WallLeft._Type = Wall.WT_BUMPER_WHITE;
+                NewSegment._WallRight._Type = Wall.WT_BUMPER_WHITE;
             }
             WallFlip = !WallFlip;
             if (x == 0) {
