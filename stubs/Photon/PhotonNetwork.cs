@@ -136,7 +136,7 @@ public static class PhotonNetwork
 public static class PhotonServer
 {
     // Seconds the server takes to answer a connect or a join.
-    public const float Delay = 0.25f;
+    public const float Delay = 1f;
 
     internal static bool connected;
     internal static Room room;
