@@ -88,21 +88,7 @@ public static class PhotonNetwork
             Debug.LogError("PhotonNetwork.Instantiate: not in a room");
             return null;
         }
-        GameObject prefab;
-        if (!PrefabPool.TryGetValue(prefabName, out prefab))
-        {
-            Debug.LogError("PhotonNetwork.Instantiate: no prefab named " + prefabName);
-            return null;
-        }
-        // The prefab's view is numbered first, so the copy's Awake already sees its owner.
-        PhotonView view = prefab.GetComponent<PhotonView>();
-        view.ownerId = player.ID;
-        view.viewID = player.ID * 1000 + ++PhotonServer.lastViewID;
-        GameObject go = (GameObject)Object.Instantiate(prefab, position, rotation);
-        view.ownerId = 0;
-        view.viewID = 0;
-        PhotonServer.instantiated.Add(go);
-        return go;
+        return PhotonServer.Instantiate(player, prefabName, position, rotation);
     }
 
     // Only the owner, or the master client, may remove an object over the network.
@@ -171,6 +157,26 @@ public static class PhotonServer
         PhotonPlayer remote = new PhotonPlayer(false, ++room.lastID, name);
         room.players.Add(remote);
         return remote;
+    }
+
+    // Test call, and the local client's Instantiate: the player's object appears on this client.
+    public static GameObject Instantiate(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation)
+    {
+        GameObject prefab;
+        if (!PhotonNetwork.PrefabPool.TryGetValue(prefabName, out prefab))
+        {
+            Debug.LogError("PhotonNetwork.Instantiate: no prefab named " + prefabName);
+            return null;
+        }
+        // The prefab's view is numbered first, so the copy's Awake already sees its owner.
+        PhotonView view = prefab.GetComponent<PhotonView>();
+        view.ownerId = owner.ID;
+        view.viewID = owner.ID * 1000 + ++lastViewID;
+        GameObject go = (GameObject)Object.Instantiate(prefab, position, rotation);
+        view.ownerId = 0;
+        view.viewID = 0;
+        instantiated.Add(go);
+        return go;
     }
 
     // Test call: a remote player leaves; its objects go with it.
