@@ -144,9 +144,7 @@ namespace UnityEngine
         bool own;
         bool on = true;
         public bool enabled { get => on; set => on = value; }
-        public bool castShadows { get; set; } = true;
-        public bool receiveShadows { get; set; } = true;
-        public bool isVisible => on;
+        public bool castShadows { get; set; } = true; public bool receiveShadows { get; set; } = true; public bool isVisible => on;
         public Bounds bounds => new Bounds(transform.position, Vector3.zero);
         void Own()
         {
@@ -156,7 +154,7 @@ namespace UnityEngine
                 mats[i] = mats[i] != null ? new Material(mats[i]) { name = mats[i].name + " (Instance)" } : new Material();
             own = true;
         }
-        public Material material { get { Own(); return mats[0]; } set { if (mats.Length == 0) mats = new Material[1]; mats[0] = value; } }
+        public Material material { get { Own(); return mats[0]; } set { Own(); mats[0] = value; } }
         public Material sharedMaterial { get => mats.Length > 0 ? mats[0] : null; set { if (mats.Length == 0) mats = new Material[1]; mats[0] = value; own = false; } }
         public Material[] materials { get { Own(); return (Material[])mats.Clone(); } set { mats = (Material[])(value ?? new Material[0]).Clone(); own = true; } }
         public Material[] sharedMaterials { get => (Material[])mats.Clone(); set { mats = (Material[])(value ?? new Material[0]).Clone(); own = false; } }
@@ -178,8 +176,7 @@ namespace UnityEngine
             if (!found.TryGetValue(name, out var s)) found[name] = s = new Shader { objName = name };
             return s;
         }
-        public bool isSupported => true;
-        public int renderQueue => 2000;
+        public bool isSupported => true; public int renderQueue => 2000;
     }
 
     public class Material : Object
@@ -232,10 +229,8 @@ namespace UnityEngine
         internal int w, h;
         public virtual int width { get => w; set => w = value; }
         public virtual int height { get => h; set => h = value; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; } = 1;
-        public float mipMapBias { get; set; }
+        public FilterMode filterMode { get; set; } = FilterMode.Bilinear; public TextureWrapMode wrapMode { get; set; }
+        public int anisoLevel { get; set; } = 1; public float mipMapBias { get; set; }
     }
 
     public class Texture2D : Texture
@@ -276,8 +271,7 @@ namespace UnityEngine
     {
         readonly string t;
         public TextAsset(string text) { t = text ?? ""; }
-        public string text => t;
-        public byte[] bytes => Encoding.UTF8.GetBytes(t);
+        public string text => t; public byte[] bytes => Encoding.UTF8.GetBytes(t);
         public override string ToString() => t;
     }
 
@@ -288,44 +282,28 @@ namespace UnityEngine
 
     public class TextMesh : Component
     {
-        public string text { get; set; } = "";
-        public Color color { get; set; } = Color.white;
-        public float characterSize { get; set; } = 1f;
-        public int fontSize { get; set; }
-        public TextAnchor anchor { get; set; }
-        public TextAlignment alignment { get; set; }
-        public float lineSpacing { get; set; } = 1f;
-        public float tabSize { get; set; } = 4f;
-        public float offsetZ { get; set; }
-        public bool richText { get; set; } = true;
+        public string text { get; set; } = ""; public Color color { get; set; } = Color.white; public float characterSize { get; set; } = 1f;
+        public int fontSize { get; set; } public TextAnchor anchor { get; set; } public TextAlignment alignment { get; set; }
+        public float lineSpacing { get; set; } = 1f; public float tabSize { get; set; } = 4f;
+        public float offsetZ { get; set; } public bool richText { get; set; } = true;
     }
 
     public class Light : Behaviour
     {
-        public LightType type { get; set; } = LightType.Point;
-        public Color color { get; set; } = Color.white;
-        public float intensity { get; set; } = 1f;
-        public float range { get; set; } = 10f;
-        public float spotAngle { get; set; } = 30f;
-        public float shadowStrength { get; set; } = 1f;
+        public LightType type { get; set; } = LightType.Point; public Color color { get; set; } = Color.white; public float intensity { get; set; } = 1f;
+        public float range { get; set; } = 10f; public float spotAngle { get; set; } = 30f; public float shadowStrength { get; set; } = 1f;
         public int cullingMask { get; set; } = -1;
     }
 
     public class Camera : Behaviour
     {
-        public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
-        public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5f;
-        public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
+        public float fieldOfView { get; set; } = 60f; public float nearClipPlane { get; set; } = 0.3f; public float farClipPlane { get; set; } = 1000f;
+        public bool orthographic { get; set; } public float orthographicSize { get; set; } = 5f; public float depth { get; set; }
+        public int cullingMask { get; set; } = -1; public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Color backgroundColor { get; set; } = new Color(0.192156866f, 0.3019608f, 0.4745098f, 0.0196078438f);
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public Rect pixelRect => new Rect(0, 0, pixelWidth, pixelHeight);
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
+        public int pixelWidth => Screen.width; public int pixelHeight => Screen.height;
         public float aspect => (float)pixelWidth / pixelHeight;
 
         public static Camera main
@@ -361,12 +339,6 @@ namespace UnityEngine
         public Vector3 ViewportToWorldPoint(Vector3 v) => ScreenToWorldPoint(ViewportToScreenPoint(v));
         public Vector3 ScreenToViewportPoint(Vector3 s) => new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z);
         public Vector3 ViewportToScreenPoint(Vector3 v) => new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
-        public Ray ScreenPointToRay(Vector3 s)
-        {
-            var p = transform.position;
-            return orthographic ? new Ray(ScreenToWorldPoint(new Vector3(s.x, s.y, 0f)), transform.forward) : new Ray(p, ScreenToWorldPoint(new Vector3(s.x, s.y, 1f)) - p);
-        }
-        public Ray ViewportPointToRay(Vector3 v) => ScreenPointToRay(ViewportToScreenPoint(v));
     }
 
     public class GUIElement : Behaviour
@@ -380,34 +352,24 @@ namespace UnityEngine
         Material mat;
         public string text { get; set; } = "";
         public Material material { get => mat ??= new Material(); set => mat = value; }
-        public Color color { get; set; } = Color.white;
-        public int fontSize { get; set; }
-        public TextAnchor anchor { get; set; }
-        public TextAlignment alignment { get; set; }
-        public Vector2 pixelOffset { get; set; }
-        public float lineSpacing { get; set; } = 1f;
-        public float tabSize { get; set; } = 4f;
-        public bool richText { get; set; } = true;
+        public Color color { get; set; } = Color.white; public int fontSize { get; set; } public TextAnchor anchor { get; set; }
+        public TextAlignment alignment { get; set; } public Vector2 pixelOffset { get; set; }
+        public float lineSpacing { get; set; } = 1f; public float tabSize { get; set; } = 4f; public bool richText { get; set; } = true;
         internal override void AfterClone() { if (mat != null) mat = new Material(mat); }
     }
 
     public class GUITexture : GUIElement
     {
-        public Color color { get; set; } = new Color(0.5f, 0.5f, 0.5f, 0.5f);
-        public Texture texture { get; set; }
+        public Color color { get; set; } = new Color(0.5f, 0.5f, 0.5f, 0.5f); public Texture texture { get; set; }
         public Rect pixelInset { get; set; }
         public override Rect GetScreenRect() => pixelInset;
     }
 
     public static class RenderSettings
     {
-        public static Material skybox { get; set; }
-        public static Color ambientLight { get; set; }
-        public static bool fog { get; set; }
-        public static Color fogColor { get; set; }
-        public static float fogDensity { get; set; }
-        public static float fogStartDistance { get; set; }
-        public static float fogEndDistance { get; set; }
+        public static Material skybox { get; set; } public static Color ambientLight { get; set; } public static bool fog { get; set; }
+        public static Color fogColor { get; set; } public static float fogDensity { get; set; }
+        public static float fogStartDistance { get; set; } public static float fogEndDistance { get; set; }
         static RenderSettings() => Reset();
         internal static void Reset()
         {

@@ -14,9 +14,7 @@ namespace UnityEngine
     {
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
-        public static Vector2 zero => new Vector2(0, 0);
-        public static Vector2 one => new Vector2(1, 1);
-        public static Vector2 up => new Vector2(0, 1);
+        public static Vector2 zero => new Vector2(0, 0); public static Vector2 one => new Vector2(1, 1); public static Vector2 up => new Vector2(0, 1);
         public static Vector2 right => new Vector2(1, 0);
         public float this[int i]
         {
@@ -24,8 +22,7 @@ namespace UnityEngine
             set { if (i == 0) x = value; else if (i == 1) y = value; else throw new IndexOutOfRangeException("Invalid Vector2 index!"); }
         }
         public void Set(float nx, float ny) { x = nx; y = ny; }
-        public float magnitude => Mathf.Sqrt(x * x + y * y);
-        public float sqrMagnitude => x * x + y * y;
+        public float magnitude => Mathf.Sqrt(x * x + y * y); public float sqrMagnitude => x * x + y * y;
         public Vector2 normalized { get { var v = this; v.Normalize(); return v; } }
         public void Normalize() { float m = magnitude; if (m > 1e-5f) this /= m; else this = zero; }
         public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
@@ -59,14 +56,9 @@ namespace UnityEngine
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
         public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
-        public static Vector3 zero => new Vector3(0, 0, 0);
-        public static Vector3 one => new Vector3(1, 1, 1);
-        public static Vector3 up => new Vector3(0, 1, 0);
-        public static Vector3 down => new Vector3(0, -1, 0);
-        public static Vector3 forward => new Vector3(0, 0, 1);
-        public static Vector3 back => new Vector3(0, 0, -1);
-        public static Vector3 right => new Vector3(1, 0, 0);
-        public static Vector3 left => new Vector3(-1, 0, 0);
+        public static Vector3 zero => new Vector3(0, 0, 0); public static Vector3 one => new Vector3(1, 1, 1); public static Vector3 up => new Vector3(0, 1, 0);
+        public static Vector3 down => new Vector3(0, -1, 0); public static Vector3 forward => new Vector3(0, 0, 1); public static Vector3 back => new Vector3(0, 0, -1);
+        public static Vector3 right => new Vector3(1, 0, 0); public static Vector3 left => new Vector3(-1, 0, 0);
         public float this[int i]
         {
             get => i switch { 0 => x, 1 => y, 2 => z, _ => throw new IndexOutOfRangeException("Invalid Vector3 index!") };
@@ -74,8 +66,7 @@ namespace UnityEngine
         }
         public void Set(float nx, float ny, float nz) { x = nx; y = ny; z = nz; }
         public float magnitude => Mathf.Sqrt(x * x + y * y + z * z);
-        public float sqrMagnitude => x * x + y * y + z * z;
-        public Vector3 normalized => Normalize(this);
+        public float sqrMagnitude => x * x + y * y + z * z; public Vector3 normalized => Normalize(this);
         public void Normalize() { this = Normalize(this); }
         public static Vector3 Normalize(Vector3 v) { float m = v.magnitude; return m > kEpsilon ? v / m : zero; }
         public static float Magnitude(Vector3 v) => v.magnitude;
@@ -106,14 +97,6 @@ namespace UnityEngine
         public static Vector3 ProjectOnPlane(Vector3 v, Vector3 n) => v - Project(v, n);
         public static Vector3 Reflect(Vector3 d, Vector3 n) => -2f * Dot(n, d) * n + d;
         public static Vector3 MoveTowards(Vector3 c, Vector3 t, float d) { var a = t - c; float m = a.magnitude; return m <= d || m == 0f ? t : c + a / m * d; }
-        public static Vector3 RotateTowards(Vector3 c, Vector3 t, float maxRad, float maxMag)
-        {
-            float mc = c.magnitude, mt = t.magnitude;
-            float ang = Angle(c, t) * Mathf.Deg2Rad;
-            float f = ang < 1e-6f ? 1f : Mathf.Min(1f, maxRad / ang);
-            var dir = Slerp(c.normalized, t.normalized, f).normalized;
-            return dir * Mathf.MoveTowards(mc, mt, maxMag);
-        }
         public static Vector3 ClampMagnitude(Vector3 v, float max) => v.sqrMagnitude > max * max ? v.normalized * max : v;
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         public void Scale(Vector3 s) { x *= s.x; y *= s.y; z *= s.z; }
@@ -139,15 +122,13 @@ namespace UnityEngine
         public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
         public Vector4(float x, float y, float z) : this(x, y, z, 0f) { }
         public Vector4(float x, float y) : this(x, y, 0f, 0f) { }
-        public static Vector4 zero => new Vector4();
-        public static Vector4 one => new Vector4(1, 1, 1, 1);
+        public static Vector4 zero => new Vector4(); public static Vector4 one => new Vector4(1, 1, 1, 1);
         public float this[int i]
         {
             get => i switch { 0 => x, 1 => y, 2 => z, 3 => w, _ => throw new IndexOutOfRangeException("Invalid Vector4 index!") };
             set { switch (i) { case 0: x = value; break; case 1: y = value; break; case 2: z = value; break; case 3: w = value; break; default: throw new IndexOutOfRangeException("Invalid Vector4 index!"); } }
         }
-        public float magnitude => Mathf.Sqrt(Dot(this, this));
-        public float sqrMagnitude => Dot(this, this);
+        public float magnitude => Mathf.Sqrt(Dot(this, this)); public float sqrMagnitude => Dot(this, this);
         public Vector4 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
         public void Normalize() { this = normalized; }
         public static float Dot(Vector4 a, Vector4 b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
@@ -184,6 +165,7 @@ namespace UnityEngine
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
         public static Quaternion AngleAxis(float angle, Vector3 axis)
         {
+            if (axis.sqrMagnitude < 1e-12f) return identity;
             axis = axis.normalized;
             float h = angle * Mathf.Deg2Rad * 0.5f, s = Mathf.Sin(h);
             return new Quaternion(axis.x * s, axis.y * s, axis.z * s, Mathf.Cos(h));
@@ -205,9 +187,8 @@ namespace UnityEngine
                 float m12 = 2f * (y * z - w * x), m02 = 2f * (x * z + w * y), m22 = 1f - 2f * (x * x + y * y);
                 float m10 = 2f * (x * y + w * z), m11 = 1f - 2f * (x * x + z * z);
                 float m00 = 1f - 2f * (y * y + z * z), m20 = 2f * (x * z - w * y);
-                float sx = Mathf.Clamp(-m12, -1f, 1f), ex, ey, ez;
-                ex = Mathf.Asin(sx);
-                if (Mathf.Abs(sx) < 0.99999f) { ey = Mathf.Atan2(m02, m22); ez = Mathf.Atan2(m10, m11); }
+                float cx = Mathf.Sqrt(m10 * m10 + m11 * m11), ex = Mathf.Atan2(-m12, cx), ey, ez;
+                if (cx > 1e-5f) { ey = Mathf.Atan2(m02, m22); ez = Mathf.Atan2(m10, m11); }
                 else { ey = Mathf.Atan2(-m20, m00); ez = 0f; }
                 return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
             }
@@ -264,11 +245,6 @@ namespace UnityEngine
         {
             if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
             return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
-        }
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegrees)
-        {
-            float a = Angle(from, to);
-            return a == 0f ? to : SlerpUnclamped(from, to, Mathf.Min(1f, maxDegrees / a));
         }
         public static float Angle(Quaternion a, Quaternion b) => Mathf.Acos(Mathf.Min(Mathf.Abs(Dot(a, b)), 1f)) * 2f * Mathf.Rad2Deg;
         public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
@@ -366,8 +342,6 @@ namespace UnityEngine
         }
         public static Matrix4x4 Inverse(Matrix4x4 m) => m.inverse;
         public static Matrix4x4 Transpose(Matrix4x4 m) => m.transpose;
-        public override string ToString() => Fmt.F("{0:F5}\t{1:F5}\t{2:F5}\t{3:F5}\n{4:F5}\t{5:F5}\t{6:F5}\t{7:F5}\n{8:F5}\t{9:F5}\t{10:F5}\t{11:F5}\n{12:F5}\t{13:F5}\t{14:F5}\t{15:F5}\n",
-            m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33);
     }
 
     public struct Rect
@@ -406,7 +380,6 @@ namespace UnityEngine
         public void Expand(Vector3 a) { e += a * 0.5f; }
         public bool Contains(Vector3 p) { Vector3 a = min, b = max; return p.x >= a.x && p.y >= a.y && p.z >= a.z && p.x <= b.x && p.y <= b.y && p.z <= b.z; }
         public bool Intersects(Bounds o) { Vector3 a = min, b = max, oa = o.min, ob = o.max; return a.x <= ob.x && b.x >= oa.x && a.y <= ob.y && b.y >= oa.y && a.z <= ob.z && b.z >= oa.z; }
-        public float SqrDistance(Vector3 p) { var q = Vector3.Max(min, Vector3.Min(max, p)); return (q - p).sqrMagnitude; }
         public static bool operator ==(Bounds a, Bounds b) => a.c == b.c && a.e == b.e;
         public static bool operator !=(Bounds a, Bounds b) => !(a == b);
         public override bool Equals(object o) => o is Bounds b && c.Equals(b.c) && e.Equals(b.e);
@@ -414,32 +387,15 @@ namespace UnityEngine
         public override string ToString() => "Center: " + c + ", Extents: " + e;
     }
 
-    public struct Ray
-    {
-        Vector3 o, d;
-        public Ray(Vector3 origin, Vector3 direction) { o = origin; d = direction.normalized; }
-        public Vector3 origin { get => o; set => o = value; }
-        public Vector3 direction { get => d; set => d = value.normalized; }
-        public Vector3 GetPoint(float distance) => o + d * distance;
-        public override string ToString() => Fmt.F("Origin: {0}, Dir: {1}", o, d);
-    }
-
     public struct Color
     {
         public float r, g, b, a;
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public Color(float r, float g, float b) : this(r, g, b, 1f) { }
-        public static Color white => new Color(1, 1, 1, 1);
-        public static Color black => new Color(0, 0, 0, 1);
-        public static Color red => new Color(1, 0, 0, 1);
-        public static Color green => new Color(0, 1, 0, 1);
-        public static Color blue => new Color(0, 0, 1, 1);
-        public static Color yellow => new Color(1, 0.921568632f, 0.0156862754f, 1);
-        public static Color cyan => new Color(0, 1, 1, 1);
-        public static Color magenta => new Color(1, 0, 1, 1);
-        public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1);
-        public static Color grey => gray;
-        public static Color clear => new Color(0, 0, 0, 0);
+        public static Color white => new Color(1, 1, 1, 1); public static Color black => new Color(0, 0, 0, 1); public static Color red => new Color(1, 0, 0, 1);
+        public static Color green => new Color(0, 1, 0, 1); public static Color blue => new Color(0, 0, 1, 1); public static Color yellow => new Color(1, 0.921568632f, 0.0156862754f, 1);
+        public static Color cyan => new Color(0, 1, 1, 1); public static Color magenta => new Color(1, 0, 1, 1); public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1);
+        public static Color grey => gray; public static Color clear => new Color(0, 0, 0, 0);
         public float grayscale => 0.299f * r + 0.587f * g + 0.114f * b;
         public float this[int i]
         {
@@ -478,18 +434,10 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float PI = (float)Math.PI;
-        public const float Infinity = float.PositiveInfinity;
-        public const float NegativeInfinity = float.NegativeInfinity;
-        public const float Deg2Rad = PI / 180f;
-        public const float Rad2Deg = 180f / PI;
-        public static readonly float Epsilon = float.Epsilon;
-        public static float Sin(float f) => (float)Math.Sin(f);
-        public static float Cos(float f) => (float)Math.Cos(f);
-        public static float Tan(float f) => (float)Math.Tan(f);
-        public static float Asin(float f) => (float)Math.Asin(f);
-        public static float Acos(float f) => (float)Math.Acos(f);
-        public static float Atan(float f) => (float)Math.Atan(f);
+        public const float PI = (float)Math.PI; public const float Infinity = float.PositiveInfinity; public const float NegativeInfinity = float.NegativeInfinity;
+        public const float Deg2Rad = PI / 180f; public const float Rad2Deg = 180f / PI; public static readonly float Epsilon = float.Epsilon;
+        public static float Sin(float f) => (float)Math.Sin(f); public static float Cos(float f) => (float)Math.Cos(f); public static float Tan(float f) => (float)Math.Tan(f);
+        public static float Asin(float f) => (float)Math.Asin(f); public static float Acos(float f) => (float)Math.Acos(f); public static float Atan(float f) => (float)Math.Atan(f);
         public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
         public static float Sqrt(float f) => (float)Math.Sqrt(f);
         public static float Abs(float f) => Math.Abs(f);
@@ -502,17 +450,10 @@ namespace UnityEngine
         public static float Max(params float[] v) { if (v.Length == 0) return 0f; float m = v[0]; foreach (var x in v) if (x > m) m = x; return m; }
         public static int Max(int a, int b) => a > b ? a : b;
         public static int Max(params int[] v) { if (v.Length == 0) return 0; int m = v[0]; foreach (var x in v) if (x > m) m = x; return m; }
-        public static float Pow(float f, float p) => (float)Math.Pow(f, p);
-        public static float Exp(float p) => (float)Math.Exp(p);
-        public static float Log(float f, float p) => (float)Math.Log(f, p);
-        public static float Log(float f) => (float)Math.Log(f);
-        public static float Log10(float f) => (float)Math.Log10(f);
-        public static float Ceil(float f) => (float)Math.Ceiling(f);
-        public static float Floor(float f) => (float)Math.Floor(f);
-        public static float Round(float f) => (float)Math.Round(f);
-        public static int CeilToInt(float f) => (int)Math.Ceiling(f);
-        public static int FloorToInt(float f) => (int)Math.Floor(f);
-        public static int RoundToInt(float f) => (int)Math.Round(f);
+        public static float Pow(float f, float p) => (float)Math.Pow(f, p); public static float Exp(float p) => (float)Math.Exp(p); public static float Log(float f, float p) => (float)Math.Log(f, p);
+        public static float Log(float f) => (float)Math.Log(f); public static float Log10(float f) => (float)Math.Log10(f);
+        public static float Ceil(float f) => (float)Math.Ceiling(f); public static float Floor(float f) => (float)Math.Floor(f); public static float Round(float f) => (float)Math.Round(f);
+        public static int CeilToInt(float f) => (int)Math.Ceiling(f); public static int FloorToInt(float f) => (int)Math.Floor(f); public static int RoundToInt(float f) => (int)Math.Round(f);
         public static float Sign(float f) => f >= 0f ? 1f : -1f;
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
         public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
@@ -523,28 +464,10 @@ namespace UnityEngine
         public static float MoveTowardsAngle(float c, float t, float d) => MoveTowards(c, c + DeltaAngle(c, t), d);
         public static float SmoothStep(float from, float to, float t) { t = Clamp01(t); t = -2f * t * t * t + 3f * t * t; return to * t + from * (1f - t); }
         public static bool Approximately(float a, float b) => Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed = Infinity) =>
-            SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-        {
-            smoothTime = Max(0.0001f, smoothTime);
-            float n = 2f / smoothTime, x = n * deltaTime, e = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            float change = current - target, orig = target, maxChange = maxSpeed * smoothTime;
-            change = Clamp(change, -maxChange, maxChange);
-            target = current - change;
-            float temp = (currentVelocity + n * change) * deltaTime;
-            currentVelocity = (currentVelocity - n * temp) * e;
-            float r = target + (change + temp) * e;
-            if (orig - current > 0f == r > orig) { r = orig; currentVelocity = deltaTime > 0f ? (r - orig) / deltaTime : 0f; }
-            return r;
-        }
         public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
         public static float PingPong(float t, float length) { t = Repeat(t, length * 2f); return length - Abs(t - length); }
         public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0f;
         public static float DeltaAngle(float c, float t) { float d = Repeat(t - c, 360f); if (d > 180f) d -= 360f; return d; }
-        public static bool IsPowerOfTwo(int v) => v > 0 && (v & (v - 1)) == 0;
-        public static int NextPowerOfTwo(int v) { int p = 1; while (p < v) p <<= 1; return p; }
-        public static int ClosestPowerOfTwo(int v) { int n = NextPowerOfTwo(v), l = n >> 1; return l > 0 && v - l < n - v ? l : n; }
     }
 
     public static class Random

@@ -12,17 +12,13 @@ namespace UnityEngine
 {
     public static class Time
     {
-        public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
+        public static float deltaTime { get; private set; } public static float unscaledDeltaTime { get; private set; }
         public static float smoothDeltaTime => deltaTime;
-        public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
+        public static float time { get; private set; } public static float unscaledTime { get; private set; }
         public static float timeSinceLevelLoad { get; private set; }
         public static float realtimeSinceStartup => unscaledTime;
         public static int frameCount { get; private set; }
-        public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime => time;
+        public static float timeScale { get; set; } = 1f; public static float fixedDeltaTime { get; set; } = 0.02f; public static float fixedTime => time;
         public static float maximumDeltaTime { get; set; } = 0.3333333f;
         internal static void Advance(float dt)
         {
@@ -42,19 +38,13 @@ namespace UnityEngine
     public static class Application
     {
         static readonly List<(string file, int size)> shots = new List<(string, int)>();
-        public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static bool isWebPlayer => false;
-        public static bool isMobilePlatform => false;
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        public static bool isPlaying => true; public static bool isEditor => false; public static bool isWebPlayer => false;
+        public static bool isMobilePlatform => false; public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static string persistentDataPath => Directory.GetCurrentDirectory();
         public static string dataPath => Directory.GetCurrentDirectory();
-        public static string temporaryCachePath => Path.GetTempPath();
-        public static string unityVersion => "4.6.9f1";
-        public static int targetFrameRate { get; set; } = -1;
+        public static string temporaryCachePath => Path.GetTempPath(); public static string unityVersion => "4.6.9f1"; public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
-        public static int loadedLevel => 0;
-        public static string loadedLevelName => "";
+        public static int loadedLevel => 0; public static string loadedLevelName => "";
         public static void Quit() => Engine.QuitRequested = true;
         public static void OpenURL(string url) { }
         public static void CaptureScreenshot(string filename) => CaptureScreenshot(filename, 0);
@@ -120,13 +110,9 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width => 1280;
-        public static int height => 720;
-        public static float dpi => 96f;
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-        public static bool fullScreen { get; set; }
-        public static bool showCursor { get; set; } = true;
-        public static bool lockCursor { get; set; }
+        public static int width => 1280; public static int height => 720; public static float dpi => 96f;
+        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting; public static bool fullScreen { get; set; }
+        public static bool showCursor { get; set; } = true; public static bool lockCursor { get; set; }
         public static void SetResolution(int width, int height, bool fullscreen) { }
     }
 
@@ -181,12 +167,8 @@ namespace UnityEngine
     public static class GUI
     {
         public static string Typed;
-        public static Color color { get; set; } = Color.white;
-        public static Color backgroundColor { get; set; } = Color.white;
-        public static Color contentColor { get; set; } = Color.white;
-        public static bool enabled { get; set; } = true;
-        public static bool changed { get; set; }
-        public static int depth { get; set; }
+        public static Color color { get; set; } = Color.white; public static Color backgroundColor { get; set; } = Color.white; public static Color contentColor { get; set; } = Color.white;
+        public static bool enabled { get; set; } = true; public static bool changed { get; set; } public static int depth { get; set; }
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
         internal static void Reset() { Typed = null; color = backgroundColor = contentColor = Color.white; enabled = true; changed = false; depth = 0; matrix = Matrix4x4.identity; }
         public static string TextField(Rect position, string text) => TextField(position, text, -1);
@@ -204,8 +186,6 @@ namespace UnityEngine
         public static bool Button(Rect position, string text) => false;
         public static bool Button(Rect position, Texture image) => false;
         public static bool Toggle(Rect position, bool value, string text) => value;
-        public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) => value;
-        public static float VerticalSlider(Rect position, float value, float topValue, float bottomValue) => value;
         public static void DrawTexture(Rect position, Texture image) { }
     }
 
@@ -237,9 +217,7 @@ namespace UnityEngine
             finally { done = true; }
         }
         public string url { get; }
-        public bool isDone => done;
-        public float progress => done ? 1f : 0f;
-        public string error => done ? err : null;
+        public bool isDone => done; public float progress => done ? 1f : 0f; public string error => done ? err : null;
         public byte[] bytes => done ? (byte[])data.Clone() : new byte[0];
         public string text => done ? Encoding.UTF8.GetString(data) : "";
         public void Dispose() { }
@@ -266,10 +244,4 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
-    public sealed class ContextMenu : Attribute { public ContextMenu(string name) { menuItem = name; } public string menuItem { get; } }
-    [AttributeUsage(AttributeTargets.Field, Inherited = true)] public abstract class PropertyAttribute : Attribute { }
-    public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-    public sealed class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
 }

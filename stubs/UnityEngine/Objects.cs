@@ -40,7 +40,7 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public override bool Equals(object o) => o == null ? !Alive(this) : o is Object ob && this == ob;
         public override int GetHashCode() => id;
-        public override string ToString() => name + " (" + GetType().FullName + ")";
+        public override string ToString() => destroyed ? "null" : name + " (" + GetType().FullName + ")";
     }
 
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
@@ -65,11 +65,9 @@ namespace UnityEngine
             live = !asset;
         }
 
-        public Transform transform => tr;
-        public GameObject gameObject => this;
+        public Transform transform => tr; public GameObject gameObject => this;
         public string tag { get => tg; set => tg = value ?? "Untagged"; }
-        public int layer { get; set; }
-        public bool isStatic { get; set; }
+        public int layer { get; set; } public bool isStatic { get; set; }
         public bool CompareTag(string t) => tg == t;
         internal bool InScene { get { var t = tr; while (t.par != null) t = t.par; return !t.go.asset; } }
         public bool activeSelf => activeSelfF;
@@ -127,12 +125,6 @@ namespace UnityEngine
             foreach (var g in GetComponentsInChildren<Transform>(false)) any |= Engine.Send(g.go, methodName, parameter, true, SendMessageOptions.DontRequireReceiver);
             if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
         }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = false;
-            for (var t = tr; t != null; t = t.par) any |= Engine.Send(t.go, methodName, value, true, SendMessageOptions.DontRequireReceiver);
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
 
         public static GameObject Find(string name)
         {
@@ -156,18 +148,14 @@ namespace UnityEngine
         public static GameObject FindGameObjectWithTag(string tag) { foreach (var g in Engine.all) if (g.tg == tag && g.InScene && g.activeInHierarchy) return g; return null; }
         public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.all.FindAll(g => g.tg == tag && g.InScene && g.activeInHierarchy).ToArray();
 
-        public GUIText guiText => GetComponent<GUIText>();
-        public GUITexture guiTexture => GetComponent<GUITexture>();
-        public Renderer renderer => GetComponent<Renderer>();
-        public Light light => GetComponent<Light>();
-        public Camera camera => GetComponent<Camera>();
+        public GUIText guiText => GetComponent<GUIText>(); public GUITexture guiTexture => GetComponent<GUITexture>(); public Renderer renderer => GetComponent<Renderer>();
+        public Light light => GetComponent<Light>(); public Camera camera => GetComponent<Camera>();
     }
 
     public class Component : Object
     {
         internal GameObject go;
-        public GameObject gameObject => go;
-        public Transform transform => go?.transform;
+        public GameObject gameObject => go; public Transform transform => go?.transform;
         public override string name { get => go != null ? go.name : objName; set { if (go != null) go.name = value; else objName = value; } }
         public string tag { get => go.tag; set => go.tag = value; }
         public bool CompareTag(string t) => go.CompareTag(t);
@@ -188,13 +176,9 @@ namespace UnityEngine
         public void BroadcastMessage(string methodName) => go.BroadcastMessage(methodName);
         public void BroadcastMessage(string methodName, object parameter) => go.BroadcastMessage(methodName, parameter);
         public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) => go.BroadcastMessage(methodName, parameter, options);
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessageUpwards(methodName, value, options);
         internal virtual void AfterClone() { }
-        public GUIText guiText => GetComponent<GUIText>();
-        public GUITexture guiTexture => GetComponent<GUITexture>();
-        public Renderer renderer => GetComponent<Renderer>();
-        public Light light => GetComponent<Light>();
-        public Camera camera => GetComponent<Camera>();
+        public GUIText guiText => GetComponent<GUIText>(); public GUITexture guiTexture => GetComponent<GUITexture>(); public Renderer renderer => GetComponent<Renderer>();
+        public Light light => GetComponent<Light>(); public Camera camera => GetComponent<Camera>();
     }
 
     public class Behaviour : Component
