@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -92,5 +93,40 @@ public class StartTests
         Assert.Equal(new Vector2(1, 3), new Vector3(1, 2, 3).ToVector2());
         Assert.Equal(new Vector3(1, 0, 3), new Vector2(1, 3).ToVector3());
         Assert.Equal(new Vector3(1, 5, 3), new Vector2(1, 3).ToVector3(5));
+    }
+
+    [Fact]
+    public void BumperWallsBounceAndSolidWallsStop()
+    {
+        using (Game game = new Game())
+        {
+            game.Frames(Game.FrameTime);
+            MainScript.Instance.RandomSeed = "777";
+            MainScript.Instance.StartSinglePlayer(2);
+            HashSet<int> hit = new HashSet<int>();
+            TrackSegment first = MainScript.StartChunk.FirstSegment;
+            for (int i = 0; i < MainScript.Instance.NumSegments; ++i)
+            {
+                TrackSegment segment = MainScript.StartChunk.GetOffsetSegment(first, i);
+                foreach (Wall wall in new[] { segment._WallLeft, segment._WallRight })
+                {
+                    if (wall.IsOpen())
+                        continue;
+                    // From the middle of the road to as far beyond the wall's middle.
+                    Vector3 last = segment.GetBeziSurface(new Vector2(0.5f, 0.5f));
+                    Vector3 next = (wall.Begin + wall.End - last.ToVector2()).ToVector3(last.y);
+                    Vector3 v = next - last;
+                    Vector3 bounceNormal = Vector3.zero;
+                    int result = MainScript.CalculateCollideNext(segment, ref v, ref last, ref next, ref bounceNormal, 0.5f);
+                    if (result == MainScript.CCN_NONE)
+                        continue;
+                    bool bumper = wall._Type == Wall.WT_BUMPER_WHITE || wall._Type == Wall.WT_BUMPER_BLUE;
+                    Assert.Equal(bumper ? MainScript.CCN_BOUNCE : MainScript.CCN_SOLID, result);
+                    Assert.Equal(bumper, bounceNormal != Vector3.zero);
+                    hit.Add(wall._Type);
+                }
+            }
+            Assert.Superset(new HashSet<int> { Wall.WT_SOLID_RED, Wall.WT_BUMPER_BLUE, Wall.WT_BUMPER_WHITE }, hit);
+        }
     }
 }
