@@ -116,6 +116,12 @@ namespace UnityEngine
         public static void SetResolution(int width, int height, bool fullscreen) { }
     }
 
+    // Every prefab made with Engine.NewPrefab is a loadable asset; the newest of a name wins.
+    public static class Resources
+    {
+        public static Object Load(string path) => Engine.all.FindLast(g => g.asset && g.objName == path);
+    }
+
     public static class PlayerPrefs
     {
         static readonly Dictionary<string, object> prefs = new Dictionary<string, object>();
