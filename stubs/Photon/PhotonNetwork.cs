@@ -5,9 +5,6 @@ using UnityEngine;
 
 public static class PhotonNetwork
 {
-    // The prefabs Instantiate finds by name (the game's Resources folder), filled by the scene.
-    public static Dictionary<string, GameObject> PrefabPool = new Dictionary<string, GameObject>();
-
     public static bool connected
     {
         get { return PhotonServer.connected; }
@@ -162,8 +159,9 @@ public static class PhotonServer
     // Test call, and the local client's Instantiate: the player's object appears on this client.
     public static GameObject Instantiate(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation)
     {
-        GameObject prefab;
-        if (!PhotonNetwork.PrefabPool.TryGetValue(prefabName, out prefab))
+        // Found by name, as PUN loads it from a Resources folder.
+        GameObject prefab = (GameObject)Resources.Load(prefabName);
+        if (prefab == null)
         {
             Debug.LogError("PhotonNetwork.Instantiate: no prefab named " + prefabName);
             return null;
