@@ -390,7 +390,8 @@ public class BRIVETO2DHull
                     float theta1 = ToElipseTheta(curPos - xyCenter);
                     float theta2 = ToElipseTheta(end - xyCenter);
 
-                    while (theta2 < theta1) theta2 += Mathf.PI*2;
+                    if (sweep) { while (theta2 > theta1) theta2 -= Mathf.PI*2; }
+                    else { while (theta2 < theta1) theta2 += Mathf.PI*2; }
                     // Always 50 samples per arc, excluding the end point.
                     for (int j = 0; j < 50; ++j)
                     {
