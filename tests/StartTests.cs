@@ -26,6 +26,7 @@ public class StartTests
             Assert.True(game.RunUntil(() => game.UpdateServer.Asked == 1));
 
             game.Frames(5);
+            Assert.Equal(0, MenuManager.Instance.MenuPercent(MenuManager.LoadingMenu));
             Assert.Equal(1, MenuManager.Instance.MenuPercent(0));
             Assert.Equal("SPEEDWAY HEROES", game.Texts()["TitleText"]);
             Assert.Equal("COPYRIGHT", game.Texts()["Copyright"]);
