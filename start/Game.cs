@@ -67,10 +67,13 @@ public class Game : IDisposable
 
     public void Send(string objectName, string message, object arg = null)
     {
+        GameObject o = GameObject.Find(objectName);
+        if (o == null)
+            throw new ArgumentException("no object named " + objectName);
         if (arg == null)
-            GameObject.Find(objectName).SendMessage(message);
+            o.SendMessage(message);
         else
-            GameObject.Find(objectName).SendMessage(message, arg);
+            o.SendMessage(message, arg);
     }
 
     /// <summary>

@@ -27,30 +27,42 @@ public static class Program
                 List<string> words = new List<string>();
                 foreach (Match m in Regex.Matches(line, "\"([^\"]*)\"|(\\S+)"))
                     words.Add(m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value);
-                string command = words[0];
-                if (command == "quit")
+                if (words[0] == "quit")
                     break;
-                if (command == "wait")
+                try
                 {
-                    Run((int)Math.Round(float.Parse(words[1], CultureInfo.InvariantCulture) * 60));
-                    continue;
+                    Do(words, line);
                 }
-                if (command == "hold")
-                    _game.Hold(Key(words[1]));
-                else if (command == "release")
-                    _game.Release(Key(words[1]));
-                else if (command == "press")
-                    _game.Press(Key(words[1]));
-                else if (command == "type")
-                    _game.Type(line.Substring(4).Trim());
-                else if (command == "send")
-                    _game.Send(words[1], words[2], words.Count > 3 ? (object)int.Parse(words[3]) : null);
-                else
-                    Console.WriteLine("unknown command: " + line);
-                Run(1);
+                catch (Exception e)
+                {
+                    Console.WriteLine(line + ": " + e.Message);
+                }
             }
             Engine.Quit();
         }
+    }
+
+    private static void Do(List<string> words, string line)
+    {
+        string command = words[0];
+        if (command == "wait")
+        {
+            Run((int)Math.Round(float.Parse(words[1], CultureInfo.InvariantCulture) * 60));
+            return;
+        }
+        if (command == "hold")
+            _game.Hold(Key(words[1]));
+        else if (command == "release")
+            _game.Release(Key(words[1]));
+        else if (command == "press")
+            _game.Press(Key(words[1]));
+        else if (command == "type")
+            _game.Type(line.Substring(4).Trim());
+        else if (command == "send")
+            _game.Send(words[1], words[2], words.Count > 3 ? (object)int.Parse(words[3]) : null);
+        else
+            throw new ArgumentException("unknown command");
+        Run(1);
     }
 
     private static KeyCode Key(string name)
