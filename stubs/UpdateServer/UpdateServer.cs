@@ -49,11 +49,25 @@ public class UpdateServer : IDisposable
                 new Thread(() => Answer(client)) { IsBackground = true }.Start();
             }
         }
-        catch (SocketException) { }
-        catch (ObjectDisposedException) { }
+        catch (Exception)
+        {
+            // Stopped.
+        }
     }
 
     private void Answer(TcpClient client)
+    {
+        try
+        {
+            Reply(client);
+        }
+        catch (IOException)
+        {
+            // The client went away.
+        }
+    }
+
+    private void Reply(TcpClient client)
     {
         using (client)
         using (var stream = client.GetStream())
