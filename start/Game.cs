@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Parse;
 using UnityEngine;
 
 /// <summary>
@@ -14,11 +15,16 @@ public class Game : IDisposable
     public readonly UpdateServer UpdateServer;
 
     /// <summary>
-    /// The update server publishes the given version, or the settings' one. No frame is run yet.
+    /// Starts as a new run would: no room, no user signed in, no racer or block left. The update
+    /// server publishes the given version, or the settings' one. No frame is run yet.
     /// </summary>
     public Game(string publishedVersion = null)
     {
         Engine.Reset();
+        PhotonServer.Reset();
+        ParseAnalytics.Reset();
+        Racer.Racers.Clear();
+        BlockItem.Blocks.Clear();
         UpdateServer = new UpdateServer(publishedVersion ?? Setting("published-version"));
         WWW.Proxy = UpdateServer.Address;
         Scene.Build();
