@@ -161,7 +161,7 @@ namespace UnityEngine
         internal override void AfterClone()
         {
             mats = (Material[])mats.Clone();
-            for (int i = 0; i < mats.Length; i++) if (mats[i] != null) mats[i] = new Material(mats[i]);
+            for (int i = 0; i < mats.Length; i++) mats[i] = mats[i] != null ? new Material(mats[i]) : new Material();
             own = true;
         }
     }
