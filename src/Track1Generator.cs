@@ -2815,11 +2815,11 @@ public class Track1Generator
                 min2 *= Tween.sigmoid((1f - perc2) / .25f);
             }
 
-            Vector3 StartD = Center + back * (perc1 * (float)ChunkCount * 4.5f);
-            Vector3 EndD = Center + back * (perc2 * (float)ChunkCount * 4.5f);
+            Vector3 StartD = Point + back * (perc1 * (float)ChunkCount * 4.5f);
+            Vector3 EndD = Point + back * (perc2 * (float)ChunkCount * 4.5f);
 
-            Vector3 Start = Point + back * (perc1 * (float)ChunkCount * 4.5f);
-            Vector3 End = Point + back * (perc2 * (float)ChunkCount * 4.5f);
+            Vector3 Start = Center + back * (perc1 * (float)ChunkCount * 4.5f);
+            Vector3 End = Center + back * (perc2 * (float)ChunkCount * 4.5f);
 
             TrackSegment Chunk = new TrackSegment();
             Chunk.order = i+1 + LS.order;
