@@ -42,11 +42,11 @@ public struct Wall
     public Vector2 Normal { get { return BRIVETOMath.Flip90((End - Begin).normalized); } }
     /// <summary>
     /// Gives the signed distance of a ground-plane point from the infinite line through Begin,
-    /// along Normal, with the sign flipped. A point on the line gives 0.
+    /// along Normal. A point on the line gives 0.
     /// </summary>
     public float Height(Vector2 project)
     {
-        return -Vector2.Dot(Normal, project - Begin);
+        return Vector2.Dot(Normal, project - Begin);
     }
     /// <summary>
     /// Moves the point along Normal by (delta - Height) only when Height is below delta. It keeps
