@@ -33,11 +33,11 @@ public class Net : Photon.MonoBehaviour
 
     public const NetStateEnum _STATE_SELECT = NetStateEnum.SELECT_COURSE;
 
-    public const double LEADERBOARD_COUNTDOWN = 10;
-    public const int NumTracks = 4;
+    private const double LEADERBOARD_COUNTDOWN = 10;
+    private const int NumTracks = 4;
 
-    public const int CourseMenu = 1;
-    public const int LeaderboardMenu = 10;
+    private const int CourseMenu = 1;
+    private const int LeaderboardMenu = 10;
 
     private NetStateEnum _netState = NetStateEnum.NONE;
     private double _netCountdown = -1;
