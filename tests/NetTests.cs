@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using Xunit;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
@@ -7,13 +6,8 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 /// The multiplayer course on the Photon stand-in's server; the remote players run no code, so only
 /// this client's racer drives.
 /// </summary>
-public class NetTests : IDisposable
+public class NetTests
 {
-    public void Dispose()
-    {
-        PhotonServer.Reset();
-    }
-
     [Fact]
     public void MultiplayerRaceOnCourse777()
     {
@@ -226,15 +220,11 @@ public class NetTests : IDisposable
     }
 
     /// <summary>
-    /// The scene on the main menu, course 777 typed, and the server stand-in empty.
+    /// The scene on the main menu with course 777 in the field.
     /// </summary>
     private static Game Open()
     {
         Game game = new Game();
-        PhotonServer.Reset();
-        // The engine's Reset sends no OnDestroy, so these lists may hold an earlier test's objects.
-        Racer.Racers.Clear();
-        BlockItem.Blocks.Clear();
         game.Frames(3, 0.1f);
         MainScript.Instance.RandomSeed = "777";
         return game;
