@@ -15,7 +15,7 @@ public class Game : IDisposable
     public readonly UpdateServer UpdateServer;
 
     /// <summary>
-    /// Starts as a new run would: no room, no user signed in, no racer or block left. The update
+    /// Starts as a new run would: no room, no user signed in, no racer, block or item database left. The update
     /// server publishes the given version, or the settings' one. No frame is run yet.
     /// </summary>
     public Game(string publishedVersion = null)
@@ -25,6 +25,7 @@ public class Game : IDisposable
         ParseAnalytics.Reset();
         Racer.Racers.Clear();
         BlockItem.Blocks.Clear();
+        InvDatabase.list.Clear();
         UpdateServer = new UpdateServer(publishedVersion ?? Setting("published-version"));
         WWW.Proxy = UpdateServer.Address;
         Scene.Build();
