@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Parse;
 using UnityEngine;
 
 /// <summary>
@@ -14,11 +15,16 @@ public class Game : IDisposable
     public readonly UpdateServer UpdateServer;
 
     /// <summary>
-    /// The update server publishes the given version, or the settings' one. No frame is run yet.
+    /// Starts as a new run would: no room, no user signed in, no racer or block left. The update
+    /// server publishes the given version, or the settings' one. No frame is run yet.
     /// </summary>
     public Game(string publishedVersion = null)
     {
         Engine.Reset();
+        PhotonServer.Reset();
+        ParseAnalytics.Reset();
+        Racer.Racers.Clear();
+        BlockItem.Blocks.Clear();
         UpdateServer = new UpdateServer(publishedVersion ?? Setting("published-version"));
         WWW.Proxy = UpdateServer.Address;
         Scene.Build();
@@ -67,10 +73,13 @@ public class Game : IDisposable
 
     public void Send(string objectName, string message, object arg = null)
     {
+        GameObject o = GameObject.Find(objectName);
+        if (o == null)
+            throw new ArgumentException("no object named " + objectName);
         if (arg == null)
-            GameObject.Find(objectName).SendMessage(message);
+            o.SendMessage(message);
         else
-            GameObject.Find(objectName).SendMessage(message, arg);
+            o.SendMessage(message, arg);
     }
 
     /// <summary>
