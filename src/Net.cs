@@ -62,11 +62,11 @@ public class Net : Photon.MonoBehaviour
     }
 
     /// <summary>
-    /// Players are numbered when a course begins; one who came later has no racer in it.
+    /// Players in a room are numbered when a course begins; one who came later has no racer in it.
     /// </summary>
     public bool IsSpectator(PhotonPlayer player)
     {
-        return player.customProperties["Num"] == null;
+        return PhotonNetwork.room != null && player.customProperties["Num"] == null;
     }
 
     #region Buttons

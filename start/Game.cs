@@ -23,9 +23,6 @@ public class Game : IDisposable
         Engine.Reset();
         PhotonServer.Reset();
         ParseAnalytics.Reset();
-        Racer.Racers.Clear();
-        BlockItem.Blocks.Clear();
-        InvDatabase.list.Clear();
         UpdateServer = new UpdateServer(publishedVersion ?? Setting("published-version"));
         WWW.Proxy = UpdateServer.Address;
         Scene.Build();

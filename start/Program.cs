@@ -58,6 +58,8 @@ public static class Program
             _game.Press(Key(words[1]));
         else if (command == "type")
             _game.Type(line.Substring(4).Trim());
+        else if (command == "join")
+            PhotonServer.AddRemotePlayer(words[1]);
         else if (command == "send")
             _game.Send(words[1], words[2], words.Count > 3 ? (object)int.Parse(words[3]) : null);
         else

@@ -116,6 +116,8 @@ public class MenuTests
 
             // 31 frames of race.
             game.Frames(2.05f, Step);
+            // Offline the player is no spectator.
+            Assert.Equal(0, Menus.MenuPercent(MenuManager.SpectatorMenu));
             MainScript.Instance.OnFinish();
             game.Frames(6.5f, Step);
             Assert.Equal(1, Menus.MenuPercent(MenuManager.GoingBack));

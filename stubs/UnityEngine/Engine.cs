@@ -50,6 +50,11 @@ namespace UnityEngine
 
         public static void Reset()
         {
+            // The scene unloads: its components get OnDestroy first, as Unity's do.
+            foreach (var g in all.ToArray())
+                if (g.InScene)
+                    foreach (var c in g.comps.ToArray())
+                        if (c is MonoBehaviour mb && mb.awoken && !mb.destroyed) Call(mb, "OnDestroy");
             foreach (var g in all.ToArray())
                 if (g.InScene)
                 {
