@@ -7,6 +7,17 @@ namespace ExitGames.Client.Photon
     // A missing key reads null.
     public class Hashtable : System.Collections.Hashtable
     {
+        // Merges the given properties; a null value removes the key.
+        internal void Merge(Hashtable properties)
+        {
+            foreach (System.Collections.DictionaryEntry entry in properties)
+            {
+                if (entry.Value == null)
+                    Remove(entry.Key);
+                else
+                    this[entry.Key] = entry.Value;
+            }
+        }
     }
 }
 
@@ -29,16 +40,10 @@ public class PhotonPlayer
         get { return PhotonNetwork.room != null && PhotonNetwork.room.masterClient == this; }
     }
 
-    // Merges the given properties (a null value removes the key) and tells the scene.
+    // Merges the given properties and tells the scene.
     public void SetCustomProperties(ExitGames.Client.Photon.Hashtable propertiesToSet)
     {
-        foreach (System.Collections.DictionaryEntry entry in propertiesToSet)
-        {
-            if (entry.Value == null)
-                customProperties.Remove(entry.Key);
-            else
-                customProperties[entry.Key] = entry.Value;
-        }
+        customProperties.Merge(propertiesToSet);
         PhotonServer.SendMonoMessage("OnPhotonPlayerPropertiesChanged", new object[] { this, propertiesToSet });
     }
 
@@ -79,15 +84,8 @@ public class Room
         get { return players.Count > 0 ? players[0] : null; }
     }
 
-    // Merges the given properties (a null value removes the key).
     public void SetCustomProperties(ExitGames.Client.Photon.Hashtable propertiesToSet)
     {
-        foreach (System.Collections.DictionaryEntry entry in propertiesToSet)
-        {
-            if (entry.Value == null)
-                customProperties.Remove(entry.Key);
-            else
-                customProperties[entry.Key] = entry.Value;
-        }
+        customProperties.Merge(propertiesToSet);
     }
 }
