@@ -12,8 +12,6 @@ public class RacerTests
     private static Game StartRace(int track, string seed = "777")
     {
         Game game = new Game();
-        // Engine.Reset sends no OnDestroy, so racers of an earlier game are still listed.
-        Racer.Racers.Clear();
         game.Frames(3);
         MainScript.Instance.RandomSeed = seed;
         game.Send("Main Camera", "StartSinglePlayer", track);
