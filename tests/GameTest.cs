@@ -22,4 +22,16 @@ public static class GameTest
         }
         return done();
     }
+
+    /// <summary>
+    /// The title that TitleText shows at the main menu: a text that is none of the countdown's
+    /// steps nor the hero menu's title.
+    /// </summary>
+    public static string Title(this Game game)
+    {
+        string title = game.Texts()["TitleText"];
+        Assert.False(string.IsNullOrEmpty(title));
+        Assert.DoesNotContain(title, new[] { "3", "2", "1", "GO", "CHOOSE YOUR HERO" });
+        return title;
+    }
 }

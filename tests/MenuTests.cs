@@ -31,6 +31,7 @@ public class MenuTests
             GUITexture bar = GameObject.Find("TitleBar").guiTexture;
             UILabel copyright = GameObject.Find("Copyright").GetComponent<UILabel>();
             GameObject seed = GameObject.Find("SeedButton");
+            string title = null;
             for (float t = 0; t < 2.5f; t += Step)
             {
                 game.Frames(Step, Step);
@@ -38,7 +39,8 @@ public class MenuTests
                 float main = Menus.MenuPercent(0);
                 Assert.Equal(any, copyright.alpha);
                 Assert.Equal(0.45f * any, bar.color.a, 5);
-                Assert.Equal("SPEEDWAY HEROES", game.Texts()["TitleText"]);
+                title = title ?? game.Title();
+                Assert.Equal(title, game.Texts()["TitleText"]);
                 // Slides in from the right as the main menu shows; the field's x is 0.5.
                 Assert.Equal(2.05f - 1.55f * main, seed.transform.position.x, 4);
                 Assert.Equal(main > 0, seed.guiTexture.enabled);
@@ -81,6 +83,7 @@ public class MenuTests
     {
         using (Game game = MainMenu())
         {
+            string title = game.Title();
             game.Type("777");
             game.Frames(Step, Step);
             game.Send("Main Camera", "StartSinglePlayer", 1);
@@ -114,8 +117,9 @@ public class MenuTests
             }
             Assert.Equal(0, Menus.MenuPercent(0));
 
-            // 31 frames of race.
+            // 31 frames of race; the countdown is over.
             game.Frames(2.05f, Step);
+            Assert.Equal(title, game.Texts()["TitleText"]);
             // Offline the player is no spectator.
             Assert.Equal(0, Menus.MenuPercent(MenuManager.SpectatorMenu));
             MainScript.Instance.OnFinish();

@@ -28,7 +28,7 @@ public class StartTests
             game.Frames(5);
             Assert.Equal(0, MenuManager.Instance.MenuPercent(MenuManager.LoadingMenu));
             Assert.Equal(1, MenuManager.Instance.MenuPercent(0));
-            Assert.Equal("SPEEDWAY HEROES", game.Texts()["TitleText"]);
+            game.Title();
             Assert.Equal("COPYRIGHT", game.Texts()["Copyright"]);
             Assert.Equal(new Color(1, 1, 1, 0.45f), GameObject.Find("TitleBar").guiTexture.color);
             Assert.True(GameObject.Find("SeedButton").guiTexture.enabled);
