@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 public class BRIVETO2DHull
 {
@@ -172,8 +173,8 @@ public class BRIVETO2DHull
                 float m10 = 0;
                 float m11 = 1;
                 // Replaces any earlier transform rather than composing with it.
-                float m20 = float.Parse(mtokens[0]);
-                float m21 = float.Parse(mtokens[1]);
+                float m20 = float.Parse(mtokens[0], CultureInfo.InvariantCulture);
+                float m21 = float.Parse(mtokens[1], CultureInfo.InvariantCulture);
                 transform.m00 = m00;
                 transform.m01 = m01;
                 transform.m10 = m10;
@@ -185,12 +186,12 @@ public class BRIVETO2DHull
             {
                 ++i;
                 string[] mtokens = tokens[i].Split(',');
-                float m00 = float.Parse(mtokens[0]);
-                float m01 = float.Parse(mtokens[1]);
-                float m10 = float.Parse(mtokens[2]);
-                float m11 = float.Parse(mtokens[3]);
-                float m20 = float.Parse(mtokens[4]);
-                float m21 = float.Parse(mtokens[5]);
+                float m00 = float.Parse(mtokens[0], CultureInfo.InvariantCulture);
+                float m01 = float.Parse(mtokens[1], CultureInfo.InvariantCulture);
+                float m10 = float.Parse(mtokens[2], CultureInfo.InvariantCulture);
+                float m11 = float.Parse(mtokens[3], CultureInfo.InvariantCulture);
+                float m20 = float.Parse(mtokens[4], CultureInfo.InvariantCulture);
+                float m21 = float.Parse(mtokens[5], CultureInfo.InvariantCulture);
                 transform.m00 = m00;
                 transform.m01 = m01;
                 transform.m10 = m10;
@@ -208,27 +209,28 @@ public class BRIVETO2DHull
                 while (xy.Length > 1)
                 {
                     // Each step emits the position it leaves, so the final pair of a move is only
-                    // emitted by the next command.
+                    // emitted by the next command, a close-path or the end of the string.
                     if (!isStart)
                     {
                         points.Add(Matrix3Mult(transform, curPos));
                     }
                     if (relative)
                     {
-                        curPos.x += float.Parse(xy[0]);
-                        curPos.y += float.Parse(xy[1]);
+                        curPos.x += float.Parse(xy[0], CultureInfo.InvariantCulture);
+                        curPos.y += float.Parse(xy[1], CultureInfo.InvariantCulture);
                     }
                     else
                     {
-                        curPos.x = float.Parse(xy[0]);
-                        curPos.y = float.Parse(xy[1]);
+                        curPos.x = float.Parse(xy[0], CultureInfo.InvariantCulture);
+                        curPos.y = float.Parse(xy[1], CultureInfo.InvariantCulture);
                     }
                     if (isStart)
                     {
                         subpathStart = curPos;
                     }
                     ++i;
-                    xy = tokens[i].Split(',');
+                    xy = new string[1];
+                    if (i < tokens.Length) xy = tokens[i].Split(',');
                     isStart = false;
                 }
                 // Steps back so the outer loop's ++i lands on the token that ended the run of
@@ -237,6 +239,7 @@ public class BRIVETO2DHull
             }
             else if (tokens[i] == "z" || tokens[i] == "Z")
             {
+                if (curPos != subpathStart) points.Add(Matrix3Mult(transform, curPos));
                 curPos = subpathStart;
             }
             else if (tokens[i] == "L" || tokens[i] == "l")
@@ -248,20 +251,21 @@ public class BRIVETO2DHull
                 while (xy.Length > 1)
                 {
                     // As with moves, the end of the last line segment is emitted only when a later
-                    // command leaves it.
+                    // command, a close-path or the end of the string leaves it.
                     points.Add(Matrix3Mult(transform, curPos));
                     if (relative)
                     {
-                        curPos.x += float.Parse(xy[0]);
-                        curPos.y += float.Parse(xy[1]);
+                        curPos.x += float.Parse(xy[0], CultureInfo.InvariantCulture);
+                        curPos.y += float.Parse(xy[1], CultureInfo.InvariantCulture);
                     }
                     else
                     {
-                        curPos.x = float.Parse(xy[0]);
-                        curPos.y = float.Parse(xy[1]);
+                        curPos.x = float.Parse(xy[0], CultureInfo.InvariantCulture);
+                        curPos.y = float.Parse(xy[1], CultureInfo.InvariantCulture);
                     }
                     ++i;
-                    xy = tokens[i].Split(',');
+                    xy = new string[1];
+                    if (i < tokens.Length) xy = tokens[i].Split(',');
                 }
                 --i;
             }
@@ -280,14 +284,14 @@ public class BRIVETO2DHull
                     Vector2 p0;
                     // p0 and p1 are the control points and p2 is the end point. curPos acts as the
                     // curve start.
-                    p0.x = float.Parse(c1[0]);
-                    p0.y = float.Parse(c1[1]);
+                    p0.x = float.Parse(c1[0], CultureInfo.InvariantCulture);
+                    p0.y = float.Parse(c1[1], CultureInfo.InvariantCulture);
                     Vector2 p1;
-                    p1.x = float.Parse(c2[0]);
-                    p1.y = float.Parse(c2[1]);
+                    p1.x = float.Parse(c2[0], CultureInfo.InvariantCulture);
+                    p1.y = float.Parse(c2[1], CultureInfo.InvariantCulture);
                     Vector2 p2;
-                    p2.x = float.Parse(end[0]);
-                    p2.y = float.Parse(end[1]);
+                    p2.x = float.Parse(end[0], CultureInfo.InvariantCulture);
+                    p2.y = float.Parse(end[1], CultureInfo.InvariantCulture);
                     if (relative)
                     {
                         p2 += curPos;
@@ -333,11 +337,11 @@ public class BRIVETO2DHull
                 string[] rad = tokens[i].Split(',');
                 while (rad.Length > 1)
                 {
-                    float rx = float.Parse(rad[0]);
-                    float ry = float.Parse(rad[1]);
+                    float rx = float.Parse(rad[0], CultureInfo.InvariantCulture);
+                    float ry = float.Parse(rad[1], CultureInfo.InvariantCulture);
 
                     ++i;
-                    float rotation = float.Parse(tokens[i]);
+                    float rotation = float.Parse(tokens[i], CultureInfo.InvariantCulture);
                     
                     ++i;
                     bool largeArc = int.Parse(tokens[i]) != 0;
@@ -348,8 +352,8 @@ public class BRIVETO2DHull
                     ++i;
                     Vector2 end;
                     string[] xy = tokens[i].Split(',');
-                    end.x = float.Parse(xy[0]);
-                    end.y = float.Parse(xy[1]);
+                    end.x = float.Parse(xy[0], CultureInfo.InvariantCulture);
+                    end.y = float.Parse(xy[1], CultureInfo.InvariantCulture);
                     
                     if (relative)
                     {
@@ -359,10 +363,10 @@ public class BRIVETO2DHull
                     Vector2 half = (curPos - end) / 2.0f;
                     Debug.Log("Arc c: " + half.x + ", " + half.y);
                     Matrix4x4 rot = Matrix4x4.identity;
-                    rot.m00 = Mathf.Cos(rotation);
-                    rot.m10 = -Mathf.Sin(rotation);
-                    rot.m11 = Mathf.Cos(rotation);
-                    rot.m01 = Mathf.Sin(rotation);
+                    rot.m00 = Mathf.Cos(rotation * Mathf.Deg2Rad);
+                    rot.m10 = Mathf.Sin(rotation * Mathf.Deg2Rad);
+                    rot.m11 = Mathf.Cos(rotation * Mathf.Deg2Rad);
+                    rot.m01 = -Mathf.Sin(rotation * Mathf.Deg2Rad);
 
                     // Moves the half chord into the ellipse's unrotated frame.
                     Vector2 xyPrime = Matrix3Mult(rot, half);
@@ -379,16 +383,17 @@ public class BRIVETO2DHull
                     Vector2 cPrime = new Vector2(rx*xyPrime.y/ry, -ry*xyPrime.x/rx) * centerFactor;
 
                     Matrix4x4 rInv = Matrix4x4.identity;
-                    rInv.m00 = Mathf.Cos(rotation);
-                    rInv.m10 = Mathf.Sin(rotation);
-                    rInv.m11 = Mathf.Cos(rotation);
-                    rInv.m01 = -Mathf.Sin(rotation);
+                    rInv.m00 = Mathf.Cos(rotation * Mathf.Deg2Rad);
+                    rInv.m10 = -Mathf.Sin(rotation * Mathf.Deg2Rad);
+                    rInv.m11 = Mathf.Cos(rotation * Mathf.Deg2Rad);
+                    rInv.m01 = Mathf.Sin(rotation * Mathf.Deg2Rad);
 
                     Vector2 xyCenter = Matrix3Mult(rInv, cPrime) + (curPos + end) / 2.0f;
                     Debug.Log("Arc start at center: " + xyCenter.x + ", " + xyCenter.y);
 
-                    float theta1 = ToElipseTheta(curPos - xyCenter);
-                    float theta2 = ToElipseTheta(end - xyCenter);
+                    // The angles are taken on the unrotated ellipse scaled to a unit circle.
+                    float theta1 = ToElipseTheta(Vector2.Scale(Matrix3Mult(rot, curPos - xyCenter), new Vector2(1 / rx, 1 / ry)));
+                    float theta2 = ToElipseTheta(Vector2.Scale(Matrix3Mult(rot, end - xyCenter), new Vector2(1 / rx, 1 / ry)));
 
                     if (sweep) { while (theta2 > theta1) theta2 -= Mathf.PI*2; }
                     else { while (theta2 < theta1) theta2 += Mathf.PI*2; }
@@ -403,11 +408,13 @@ public class BRIVETO2DHull
                     
                     curPos = end;
                     ++i;
-                    rad = tokens[i].Split(',');
+                    rad = new string[1];
+                    if (i < tokens.Length) rad = tokens[i].Split(',');
                 }
                 --i;
             }
         }
+        if (curPos != subpathStart) points.Add(Matrix3Mult(transform, curPos));
         return points;
     }
 

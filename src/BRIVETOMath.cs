@@ -266,7 +266,7 @@ public static class BRIVETOMath
 
 	public static float TriangleArea (Vector2 v0, Vector2 v1, Vector2 v2)
 	{
-		return Vector3.Cross(v1 - v0, v2 - v0).magnitude;
+		return Vector3.Cross(v1 - v0, v2 - v0).magnitude * 0.5f;
 	}
 
 	/// <summary>

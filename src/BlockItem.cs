@@ -48,11 +48,11 @@ public class BlockItem : Photon.MonoBehaviour {
 	
 	/// <summary>
 	/// Destruction is deferred to end of frame, so indexes stay valid during the loop. Online,
-	/// PhotonNetwork.Destroy is called on every block regardless of owner.
+	/// PhotonNetwork.Destroy is called on this client's own blocks; the others go on this client only.
 	/// </summary>
 	public static void ClearAll(){
 		for(int i=0; i<Blocks.Count; i++){
-			if(PhotonNetwork.connected){
+			if(PhotonNetwork.connected && Blocks[i].photonView.isMine){
 				PhotonNetwork.Destroy(Blocks[i].gameObject);
 			}else{
 				Destroy(Blocks[i].gameObject);

@@ -104,7 +104,7 @@ public class TitleText : MonoBehaviour {
 			// The combined percent of both leaderboard menus drives the fade.
 			float percent = MenuManager.Instance.MenuPercent(10) + MenuManager.Instance.MenuPercent(9);
 			
-			if(MenuManager.Instance.MenuPercent(9)>0 && MenuManager.Instance.MenuPercent(9)>0)
+			if(MenuManager.Instance.MenuPercent(10)>0 && MenuManager.Instance.MenuPercent(9)>0)
 				percent = 1;
 			
 			this.guiText.material.color = new Color(0,0,0,1*percent);

@@ -107,7 +107,7 @@ public class Track2Generator {
 		// inner loop ends.
 		int safety = 0;
 		GridCoord[] allMoves = new GridCoord[3];
-		// Retries the plan while it had no dead end and came out shorter than 12 moves.
+		// Retries the plan while it ran into a dead end or came out shorter than 12 moves.
 		do {
 			// Clear list
 			move = new List<int>();
@@ -203,7 +203,7 @@ public class Track2Generator {
 				}
 			}
 
-		} while (safety != 4 && move.Count < maxStraitwayTrackLength);
+		} while (safety == 4 || move.Count < maxStraitwayTrackLength);
 
 		// Generate new start chunk
 		TrackChunk currentChunk = MainScript.StartChunk = GenerateStartLine();

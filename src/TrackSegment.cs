@@ -408,8 +408,9 @@ public struct TrackSegment : System.IComparable<TrackSegment>{
         Vector2 b, c, d, e;
 
         // The loop steps to the next row pair while the point lies outside either row line. The
-        // count cap stops it from running past the rows when the point lies off the piece.
+        // count cap stops it at the last row pair when the point lies off the piece.
         int timesOut = 0;
+        bool outside;
         do {
             b = _Segments[ContainingIndex]._PositionStart.ToVector2();
             e = _Segments[ContainingIndex]._PositionEnd.ToVector2();
@@ -420,8 +421,9 @@ public struct TrackSegment : System.IComparable<TrackSegment>{
             // the loop.
             ContainingIndex++;
             timesOut++;
-        } while (timesOut < _Segments.Length + 1 && (Vector2.Dot(BRIVETOMath.Flip90(b - e), start - b) > 0 || Vector2.Dot(BRIVETOMath.Flip90(c - d), start - d) > 0));
-        if (timesOut >= _Segments.Length + 1)
+            outside = Vector2.Dot(BRIVETOMath.Flip90(b - e), start - b) > 0 || Vector2.Dot(BRIVETOMath.Flip90(c - d), start - d) > 0;
+        } while (timesOut < _Segments.Length - 1 && outside);
+        if (outside)
             Debug.LogError("GetUV saftey");
         ContainingIndex--;
 
@@ -694,7 +696,7 @@ public struct TrackSegment : System.IComparable<TrackSegment>{
             _Segments[last]._NormalEnd = -Vector3.Cross(up3 - up1, up2 - up1).normalized;
             var up4 = next._Segments[last]._PositionEnd;
             next._Segments[last]._NormalStart = Vector3.Cross(up3 - up1, up4 - up1).normalized;
-            next._Segments[0]._RightEnd = _Segments[0]._RightStart = (up1 - up3).normalized;
+            next._Segments[last]._RightEnd = _Segments[last]._RightStart = (up1 - up3).normalized;
             _WallLeft.EndRight = -Vector3.Cross(_Segments[0]._PositionStart - _Segments[0]._PositionEnd, _Segments[0]._NormalEnd).normalized;
             next._WallLeft.BeginRight = -_WallLeft.EndRight;
             _WallRight.BeginRight = _WallLeft.EndRight;
@@ -751,7 +753,7 @@ public struct TrackSegment : System.IComparable<TrackSegment>{
                     // The wall right vector at the join averages the directions from both pieces,
                     // so the two walls meet without a kink. It is then copied to the next piece's
                     // wall start.
-                    _WallLeft.EndRight = Vector3.Cross(_Segments[0]._NormalEnd, (next._Segments[0]._PositionEnd - next._Segments[0]._PositionStart))*0.5f +
+                    _WallLeft.EndRight = Vector3.Cross(_Segments[0]._NormalEnd, (next._Segments[0]._PositionEnd - next._Segments[0]._PositionStart)).normalized*0.5f +
                         Vector3.Cross((_Segments[0]._PositionStart - _Segments[0]._PositionEnd), _Segments[0]._NormalEnd).normalized * 0.5f;
                     next._WallLeft.BeginRight = _WallLeft.EndRight;
                     _WallRight.BeginRight =  Vector3.Cross((_Segments[index]._PositionEnd - _Segments[index]._PositionStart), _Segments[index]._NormalEnd).normalized * 0.5f

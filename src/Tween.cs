@@ -116,8 +116,8 @@ public class Tween {
 
 	
 	/// <summary>
-	/// Finished tweens get their return callback before removal; i-- revisits the slot the next
-	/// tween shifted into.
+	/// Finished tweens are removed before their return callback, so the callback may stop any
+	/// tween; i-- revisits the slot the next tween shifted into.
 	/// </summary>
 	public void Update () {
 		
@@ -125,31 +125,35 @@ public class Tween {
 			// The callback runs while the list is being walked, so a callback that starts or stops
 			// a tween of the same kind changes what this loop sees.
 			if(v2Tweens[i].Update()){//remove
-				v2Tweens[i].OnReturn();
+				v2Tween done = v2Tweens[i];
 				v2Tweens.RemoveAt(i);
 				i--;
+				done.OnReturn();
 			}
 		}		
 		for(int i=0; i<cTweens.Count; i++){
 			if(cTweens[i].Update()){//remove
-				cTweens[i].OnReturn();				
+				cTween done = cTweens[i];
 				cTweens.RemoveAt(i);
 				i--;
+				done.OnReturn();
 			}
 		}
 		for(int i=0; i<fTweens.Count; i++){
 			if(fTweens[i].Update()){//remove
-				fTweens[i].OnReturn();				
+				fTween done = fTweens[i];
 				fTweens.RemoveAt(i);
 				i--;
+				done.OnReturn();
 			}
 		}
 		
 		for(int i=0; i<iTweens.Count; i++){
 			if(iTweens[i].Update()){//remove
-				iTweens[i].OnReturn();				
+				iTween done = iTweens[i];
 				iTweens.RemoveAt(i);
 				i--;
+				done.OnReturn();
 			}
 		}
 	}
@@ -265,7 +269,7 @@ public class Tween {
 				elapsedTime += Time.deltaTime;
 				// Clamped so the final frame sets exactly end and t never passes 1.
 				if(elapsedTime > totalTime)elapsedTime = totalTime;
-				float t = (elapsedTime / totalTime);//0 to 1
+				float t = elapsedTime >= totalTime ? 1 : (elapsedTime / totalTime);//0 to 1
 								
 				t = tween(t, tweenFunction);
 				
@@ -408,7 +412,7 @@ public class Tween {
 				elapsedTime += Time.deltaTime;
 			}
 			if(elapsedTime > totalTime)elapsedTime = totalTime;
-			float t = (elapsedTime / totalTime);//0 to 1
+			float t = elapsedTime >= totalTime ? 1 : (elapsedTime / totalTime);//0 to 1
 							
 			t = tween(t, tweenFunction);
 			
@@ -459,7 +463,7 @@ public class Tween {
 			
 			elapsedTime += Time.deltaTime;
 			if(elapsedTime > totalTime)elapsedTime = totalTime;
-			float t = (elapsedTime / totalTime);//0 to 1
+			float t = elapsedTime >= totalTime ? 1 : (elapsedTime / totalTime);//0 to 1
 							
 			t = tween(t, tweenFunction);
 			

@@ -115,7 +115,7 @@ public class Walls : MonoBehaviour {
             // Wall is a struct, so l and r are copies. The height changes below affect only the
             // geometry built here, not the segment's stored walls.
             Wall l = segments[i]._WallLeft, r = segments[i]._WallRight;
-            if (l._Type == Wall.WT_TUNNEL_GREEN || r._Type == Wall.WT_TUNNEL_GREY)
+            if (l.InfiniteHeight || r.InfiniteHeight)
             {
                 // Both sides get the taller of the two heights, so the tunnel roof starts and ends
                 // at the same level on each side.

@@ -183,6 +183,20 @@ public class MenuTests
 
             Menus.JumpToMenu(6);
             Assert.Equal(1, Menus.MenuPercent(-1));
+
+            // A return callback that stops an earlier tween leaves the others running; a tween of
+            // no time ends on its end value.
+            float first = 0, last = 0;
+            int returns = 0, count = -1;
+            Tween.fTween stopped = Tween.Instance.StartFTween(0, 1, f => first = f, 1, Tween.TWEEN_LINEAR, b => { }, 0);
+            Tween.Instance.StartFTween(0, 1, f => { }, odd / 2, Tween.TWEEN_LINEAR, b => { returns++; Tween.Instance.StopFTween(stopped); }, 0);
+            Tween.Instance.StartFTween(0, 1, f => last = f, 1, Tween.TWEEN_LINEAR, b => { }, 0);
+            Tween.Instance.StartITween(0, 10, i => count = i, 0, Tween.TWEEN_LINEAR, b => { }, 0);
+            game.Frames(0.1f, odd);
+            Assert.Equal(1, returns);
+            Assert.Equal(odd, first, 4);
+            Assert.InRange(last, 0.05f, 0.1f);
+            Assert.Equal(10, count);
         }
     }
 }

@@ -216,6 +216,20 @@ public class NetTests
             MainScript.Instance.ClearTrack();
             game.Frames(Game.FrameTime);
             Assert.True(theirs == null);
+
+            // Back behind the remote master, this client still clears the others' blocks.
+            string course = PhotonNetwork.room.name;
+            PhotonNetwork.Disconnect();
+            game.Frames(0.1f);
+            MainScript.Instance.RandomSeed = course;
+            Join(game);
+            Assert.False(PhotonNetwork.isMasterClient);
+            mine = PhotonNetwork.Instantiate("Block", Vector3.zero, Quaternion.identity, 0);
+            theirs = PhotonServer.Instantiate(remote, "Block", Vector3.zero, Quaternion.identity);
+            game.Frames(Game.FrameTime);
+            MainScript.Instance.ClearTrack();
+            game.Frames(Game.FrameTime);
+            Assert.True(mine == null && theirs == null);
         }
     }
 

@@ -150,6 +150,32 @@ public class PartsTests
         Assert.True(outward.Count > 55);
         Assert.All(outward.Skip(53), p => Assert.True(p.x < 0 && p.y > 0 && p.y < 20));
 
+        // A close-path, or the end of the string, emits the corner it leaves; an arc may end it.
+        Assert.Equal(new[] { new Vector2(0, 0), new Vector2(20, 0), new Vector2(20, 20) }, BRIVETO2DHull.ParseSVGString("M 0,0 L 20,0 L 20,20 z"));
+        Assert.Equal(new[] { new Vector2(0, 0), new Vector2(20, 0), new Vector2(20, 20) }, BRIVETO2DHull.ParseSVGString("M 0,0 20,0 L 20,20"));
+        Near(new Vector2(20, 20), BRIVETO2DHull.ParseSVGString("M 0,0 L 20,0 A 10,10 0 0 1 20,20").Last());
+
+        // A quarter of an ellipse 20 by 10 about (10,5), turned 30 degrees, from its minor axis
+        // to its major one: every sample lies on it and the middle one halfway in its angle.
+        List<Vector2> arc = BRIVETO2DHull.ParseSVGString("M 15,-3.660254 A 20,10 30 0 1 27.320508,15");
+        Near(new Vector2(15, -3.660254f), arc[0]);
+        Near(new Vector2(25.783f, 5.947f), arc[25]);
+        Near(new Vector2(27.320508f, 15), arc[50]);
+        Vector2 major = new Vector2(Mathf.Cos(30 * Mathf.Deg2Rad), Mathf.Sin(30 * Mathf.Deg2Rad));
+        Assert.All(arc, p => Assert.Equal(1, Mathf.Pow(Vector2.Dot(p - new Vector2(10, 5), major) / 20, 2) + Mathf.Pow(Cross(major, p - new Vector2(10, 5)) / 10, 2), 3));
+
+        // Dotted decimals read the same where the machine writes a decimal comma.
+        System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal(new Vector2(0.5f, 1.25f), BRIVETO2DHull.ParseSVGString("M 0.5,1.25 L 20,0 z")[0]);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+
         // Counter-clockwise as given; the y-flip of FixPoints makes the concave one clockwise.
         foreach (var (outline, direction) in new[] { (outward, -1), (BRIVETO2DHull.FixPoints(inward, new Vector2(10, -10)), 1) })
         {
@@ -170,6 +196,7 @@ public class PartsTests
         Assert.True(BRIVETOMath.SegmentsIntersect(a, b, c, d));
         Assert.False(BRIVETOMath.SegmentsIntersect(a, new Vector2(4, 4), c, d));
         Assert.False(BRIVETOMath.SegmentsIntersect(a, d, c, b));
+        Assert.Equal(50, BRIVETOMath.TriangleArea(a, c, d));
         // The lines meet even where the segments do not; parallel lines give zero.
         Near(new Vector2(5, 5), BRIVETOMath.FindIntersection(a, new Vector2(4, 4), c, d));
         Near(new Vector2(0, 0), BRIVETOMath.FindIntersection(a, d, c, b));

@@ -96,6 +96,11 @@ public class TrackTests
             List<TrackSegment> course = BuildCourse(game, 1, "777");
             Assert.Equal(Positions(course), Positions(BuildCourse(game, 1, "777")));
 
+            // A point just past a piece's last row reads as its last row pair.
+            TrackSegment piece = MainScript.StartChunk.FirstSegment;
+            Vector3 side = piece.GetBeziSurface(new Vector2(1, 0.5f)), inside = piece.GetBeziSurface(new Vector2(0.9f, 0.5f));
+            Assert.Equal(1, piece.GetUV(side + (side - inside)).x);
+
             // 779 has a jump over holes.
             List<TrackSegment> other = BuildCourse(game, 1, "779");
             Assert.True(Holes(other) > 0);
