@@ -59,7 +59,7 @@ public class Track1Generator
         }
         UnityEngine.Random.seed = seed;
         //clear chunk grid
-        MainScript.TrackChunkGrid = new TrackChunk[30, 30];
+        MainScript.TrackChunkGrid = new TrackChunk[MainScript.TrackGridSize, MainScript.TrackGridSize];
         MainScript.StartChunk = null;
         LongSequence = MidSequence = ShortSequence = null;
         _LongIndex = _MidIndex = _ShortIndex = 0;
@@ -590,7 +590,7 @@ public class Track1Generator
             Vector3 StartPosHeight = Vector3.up*Height;
             TrackSegment currentSegment = new TrackSegment();
             currentSegment.AITargetPercent = SmoothPercent;
-            currentSegment.Type = 0;
+            currentSegment.Type = TrackSegment.TS_START;
             currentSegment.SegmentStart = i == 0;
             currentSegment.SegmentEnd = (i + 1) == SegmentCount;
             currentSegment.Difficulty = 0;
@@ -608,11 +608,11 @@ public class Track1Generator
                 info._PositionEnd = TrackVertEnd;
                 info._NormalStart = Vector3.up;
                 info._NormalEnd = Vector3.up;
-                info._Type = 2;
+                info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                 // Only the last start-line segment, order -1, gets vertex type 1.
                 if (currentSegment.order == -1)
                 {
-                    info._Type = 1;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_CHECKER;
                 }
                 currentSegment.AddSegment(info);
             }
@@ -620,13 +620,13 @@ public class Track1Generator
             //the key to always important anyway is the first and last segment
             if (altCheckers == true)
             {
-                currentSegment._WallLeft._Type = 0;
-                currentSegment._WallRight._Type = 0;
+                currentSegment._WallLeft._Type = Wall.WT_SOLID_RED;
+                currentSegment._WallRight._Type = Wall.WT_SOLID_RED;
             }
             else
             {
-                currentSegment._WallLeft._Type = 1;
-                currentSegment._WallRight._Type = 1;
+                currentSegment._WallLeft._Type = Wall.WT_SOLID_WHITE;
+                currentSegment._WallRight._Type = Wall.WT_SOLID_WHITE;
             }
 
 
@@ -682,7 +682,7 @@ public class Track1Generator
         bool altCheckers = true;
         // The first segment takes the wall type opposite to the last segment of the previous
         // piece, so the alternation carries on without a break.
-        if (LS._WallLeft._Type == 0 || LS._WallLeft._Type == 2)
+        if (LS._WallLeft._Type == Wall.WT_SOLID_RED || LS._WallLeft._Type == Wall.WT_BUMPER_BLUE)
         {
             altCheckers = false;
         }
@@ -693,7 +693,7 @@ public class Track1Generator
             // A running blend: target = c + 0.5 * previous settles at 2c. Here c is 0.075, so the
             // AI target drifts toward 0.15 over a few segments instead of jumping.
             LastPercent = segment.AITargetPercent = ((0.75f / 10f) + LastPercent * .5f);
-            segment.Type = 8;
+            segment.Type = TrackSegment.TS_90;
             segment.SegmentStart = i == 0;
             segment.SegmentEnd = (i + 1) == SegmentCount;
             segment.Difficulty = Difficulty;
@@ -718,20 +718,20 @@ public class Track1Generator
                 info._PositionEnd = curveEnd * perc + center;
                 info._NormalStart = Vector3.up;
                 info._NormalEnd = Vector3.up;
-                info._Type = 2;
+                info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                 segment.AddSegment(info);
             }
 
             //the key to always important anyway is the first and last segment
             if (altCheckers == true)
             {
-                segment._WallLeft._Type = 0;
-                segment._WallRight._Type = 0;
+                segment._WallLeft._Type = Wall.WT_SOLID_RED;
+                segment._WallRight._Type = Wall.WT_SOLID_RED;
             }
             else
             {
-                segment._WallLeft._Type = 1;
-                segment._WallRight._Type = 1;
+                segment._WallLeft._Type = Wall.WT_SOLID_WHITE;
+                segment._WallRight._Type = Wall.WT_SOLID_WHITE;
             }
             altCheckers = !altCheckers;
 
@@ -784,7 +784,7 @@ public class Track1Generator
         Vector3 deriv = forward * outerRadius;
 
         bool altCheckers = true;
-        if (LS._WallLeft._Type == 0 || LS._WallLeft._Type == 2)
+        if (LS._WallLeft._Type == Wall.WT_SOLID_RED || LS._WallLeft._Type == Wall.WT_BUMPER_BLUE)
         {
             altCheckers = false;
         }
@@ -795,7 +795,7 @@ public class Track1Generator
             // c = 0.175 settles the AI target near 0.35. That is further out than the plain left
             // turn, to keep it off the edge bands.
             LastPercent = segment.AITargetPercent = (0.175f + LastPercent * .5f);
-            segment.Type = 9;
+            segment.Type = TrackSegment.TS_90_SAND;
             segment.NoOffset = true;
             segment.SegmentStart = i == 0;
             segment.SegmentEnd = (i + 1) == SegmentCount;
@@ -828,14 +828,14 @@ public class Track1Generator
                     {
                         if (i == 3 + Difficulty || i == 17 - Difficulty)
                         {
-                            info._Type = 4;
+                            info._Type = TrackSegment.SegmentVertexInfo.TS_SAND;
                             if (j == TrackDefaultLanes-1 - Difficulty)
                             {
-                                info._Type = 6;
+                                info._Type = TrackSegment.SegmentVertexInfo.TS_SAND_LEFT;
                             }
                             else if (j == 0 + Difficulty)
                             {
-                                info._Type = 5;
+                                info._Type = TrackSegment.SegmentVertexInfo.TS_SAND_RIGHT;
                             }
 
                             if (i == 17 - Difficulty)
@@ -844,16 +844,16 @@ public class Track1Generator
                             }
                         }
                         else {
-                            info._Type = 4;
+                            info._Type = TrackSegment.SegmentVertexInfo.TS_SAND;
                         }
                     }
                     else
                     {
-                        info._Type = 2;
+                        info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                     }
                 }
                 else {
-                    info._Type = 2;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                 }
                 segment.AddSegment(info);
             }
@@ -861,13 +861,13 @@ public class Track1Generator
             //the key to always important anyway is the first and last segment
             if (altCheckers == true)
             {
-                segment._WallLeft._Type = 0;
-                segment._WallRight._Type = 0;
+                segment._WallLeft._Type = Wall.WT_SOLID_RED;
+                segment._WallRight._Type = Wall.WT_SOLID_RED;
             }
             else
             {
-                segment._WallLeft._Type = 1;
-                segment._WallRight._Type = 1;
+                segment._WallLeft._Type = Wall.WT_SOLID_WHITE;
+                segment._WallRight._Type = Wall.WT_SOLID_WHITE;
             }
             altCheckers = !altCheckers;
 
@@ -916,7 +916,7 @@ public class Track1Generator
         Vector3 deriv = forward * outerRadius;
 
         bool altCheckers = true;
-        if (LS._WallLeft._Type == 0 || LS._WallLeft._Type == 2)
+        if (LS._WallLeft._Type == Wall.WT_SOLID_RED || LS._WallLeft._Type == Wall.WT_BUMPER_BLUE)
         {
             altCheckers = false;
         }
@@ -926,7 +926,7 @@ public class Track1Generator
             TrackSegment segment = new TrackSegment();
             // c = 0.425 settles the AI target near 0.85.
             LastPercent = segment.AITargetPercent = (0.425f + LastPercent * .5f);
-            segment.Type = 8;
+            segment.Type = TrackSegment.TS_90;
             segment.SegmentStart = i == 0;
             segment.SegmentEnd = (i + 1) == SegmentCount;
             segment.Difficulty = Difficulty;
@@ -949,20 +949,20 @@ public class Track1Generator
                 info._PositionEnd = curveEnd * perc + center;
                 info._NormalStart = Vector3.up;
                 info._NormalEnd = Vector3.up;
-                info._Type = 2;
+                info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                 segment.AddSegment(info);
             }
 
             //the key to always important anyway is the first and last segment
             if (altCheckers == true)
             {
-                segment._WallLeft._Type = 0;
-                segment._WallRight._Type = 0;
+                segment._WallLeft._Type = Wall.WT_SOLID_RED;
+                segment._WallRight._Type = Wall.WT_SOLID_RED;
             }
             else
             {
-                segment._WallLeft._Type = 1;
-                segment._WallRight._Type = 1;
+                segment._WallLeft._Type = Wall.WT_SOLID_WHITE;
+                segment._WallRight._Type = Wall.WT_SOLID_WHITE;
             }
             altCheckers = !altCheckers;
 
@@ -1008,7 +1008,7 @@ public class Track1Generator
         Vector3 deriv = forward * outerRadius;
 
         bool altCheckers = true;
-        if (LS._WallLeft._Type == 0 || LS._WallLeft._Type == 2)
+        if (LS._WallLeft._Type == Wall.WT_SOLID_RED || LS._WallLeft._Type == Wall.WT_BUMPER_BLUE)
         {
             altCheckers = false;
         }
@@ -1019,7 +1019,7 @@ public class Track1Generator
             // c = 0.325 settles the AI target near 0.65.
             LastPercent = segment.AITargetPercent = (0.325f + LastPercent * .5f);
             segment.NoOffset = true;
-            segment.Type = 9;
+            segment.Type = TrackSegment.TS_90_SAND;
             segment.SegmentStart = i == 0;
             segment.SegmentEnd = (i + 1) == SegmentCount;
             segment.Difficulty = Difficulty;
@@ -1046,14 +1046,14 @@ public class Track1Generator
                     {
                         if (i == 3 + Difficulty || i == 17 - Difficulty)
                         {
-                            info._Type = 4;
+                            info._Type = TrackSegment.SegmentVertexInfo.TS_SAND;
                             if (j == TrackDefaultLanes - 1 - Difficulty)
                             {
-                                info._Type = 6;
+                                info._Type = TrackSegment.SegmentVertexInfo.TS_SAND_LEFT;
                             }
                             else if (j == 0 + Difficulty)
                             {
-                                info._Type = 5;
+                                info._Type = TrackSegment.SegmentVertexInfo.TS_SAND_RIGHT;
                             }
 
                             if (i == 17 - Difficulty)
@@ -1063,17 +1063,17 @@ public class Track1Generator
                         }
                         else
                         {
-                            info._Type = 4;
+                            info._Type = TrackSegment.SegmentVertexInfo.TS_SAND;
                         }
                     }
                     else
                     {
-                        info._Type = 2;
+                        info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                     }
                 }
                 else
                 {
-                    info._Type = 2;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                 }
                 segment.AddSegment(info);
             }
@@ -1081,13 +1081,13 @@ public class Track1Generator
             //the key to always important anyway is the first and last segment
             if (altCheckers == true)
             {
-                segment._WallLeft._Type = 0;
-                segment._WallRight._Type = 0;
+                segment._WallLeft._Type = Wall.WT_SOLID_RED;
+                segment._WallRight._Type = Wall.WT_SOLID_RED;
             }
             else
             {
-                segment._WallLeft._Type = 1;
-                segment._WallRight._Type = 1;
+                segment._WallLeft._Type = Wall.WT_SOLID_WHITE;
+                segment._WallRight._Type = Wall.WT_SOLID_WHITE;
             }
             altCheckers = !altCheckers;
 
@@ -1138,7 +1138,7 @@ public class Track1Generator
         Vector3 deriv = forward * outerRadius;
 
         bool altCheckers = true;
-        if (LS._WallLeft._Type == 0 || LS._WallLeft._Type == 2)
+        if (LS._WallLeft._Type == Wall.WT_SOLID_RED || LS._WallLeft._Type == Wall.WT_BUMPER_BLUE)
         {
             altCheckers = false;
         }
@@ -1158,7 +1158,7 @@ public class Track1Generator
             }
             TrackSegment segment = new TrackSegment();
             LastPercent = segment.AITargetPercent = (0.425f + LastPercent * .5f);
-            segment.Type = 10;
+            segment.Type = TrackSegment.TS_180;
             segment.SegmentStart = i == 0;
             segment.SegmentEnd = (i + 1) == SegmentCount;
             segment.Difficulty = Difficulty;
@@ -1181,20 +1181,20 @@ public class Track1Generator
 				info._PositionEnd = curveEnd * perc + center + new Vector3 (0, BezierOffsets[j] * Tween.gaussian(bezierend), 0);
                 info._NormalStart = Vector3.up;
                 info._NormalEnd = Vector3.up;
-                info._Type = 2;
+                info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                 segment.AddSegment(info);
             }
 
             //the key to always important anyway is the first and last segment
             if (altCheckers == true)
             {
-                segment._WallLeft._Type = 0;
-                segment._WallRight._Type = 0;
+                segment._WallLeft._Type = Wall.WT_SOLID_RED;
+                segment._WallRight._Type = Wall.WT_SOLID_RED;
             }
             else
             {
-                segment._WallLeft._Type = 1;
-                segment._WallRight._Type = 1;
+                segment._WallLeft._Type = Wall.WT_SOLID_WHITE;
+                segment._WallRight._Type = Wall.WT_SOLID_WHITE;
             }
             altCheckers = !altCheckers;
 
@@ -1244,7 +1244,7 @@ public class Track1Generator
         Vector3 deriv = forward * outerRadius;
 
         bool altCheckers = true;
-        if (LS._WallLeft._Type == 0 || LS._WallLeft._Type == 2)
+        if (LS._WallLeft._Type == Wall.WT_SOLID_RED || LS._WallLeft._Type == Wall.WT_BUMPER_BLUE)
         {
             altCheckers = false;
         }
@@ -1261,7 +1261,7 @@ public class Track1Generator
             }
             TrackSegment segment = new TrackSegment();
             LastPercent = segment.AITargetPercent = (0.425f + LastPercent * .5f);
-            segment.Type = TrackDefaultLanes + 1;
+            segment.Type = TrackSegment.TS_180_BOOST;
             segment.SegmentStart = i == 0;
             segment.SegmentEnd = (i + 1) == SegmentCount;
             segment.Difficulty = Difficulty;
@@ -1283,7 +1283,7 @@ public class Track1Generator
                 info._PositionEnd = curveEnd * perc + center + new Vector3(0, BezierOffsets[j] * Tween.sigmoidGaussian(bezierend, .4f), 0);
                 info._NormalStart = Vector3.up;
                 info._NormalEnd = Vector3.up;
-                info._Type = 2;
+                info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 
                 // A crease is marked at lane 4, where the steep outer bank meets the flatter
                 // lanes.
@@ -1292,7 +1292,7 @@ public class Track1Generator
                 // side of a right turn.
                 if (i % TrackDefaultLanes == 5 && j < 4)
                 {
-                    info._Type = 3;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_BOOST;
                 }
                 segment.AddSegment(info);
             }
@@ -1300,13 +1300,13 @@ public class Track1Generator
             //the key to always important anyway is the first and last segment
             if (altCheckers == true)
             {
-                segment._WallLeft._Type = 0;
-                segment._WallRight._Type = 0;
+                segment._WallLeft._Type = Wall.WT_SOLID_RED;
+                segment._WallRight._Type = Wall.WT_SOLID_RED;
             }
             else
             {
-                segment._WallLeft._Type = 1;
-                segment._WallRight._Type = 1;
+                segment._WallLeft._Type = Wall.WT_SOLID_WHITE;
+                segment._WallRight._Type = Wall.WT_SOLID_WHITE;
             }
             altCheckers = !altCheckers;
 
@@ -1357,7 +1357,7 @@ public class Track1Generator
         Vector3 deriv = forward * outerRadius;
 
         bool altCheckers = true;
-        if (LS._WallLeft._Type == 0 || LS._WallLeft._Type == 2)
+        if (LS._WallLeft._Type == Wall.WT_SOLID_RED || LS._WallLeft._Type == Wall.WT_BUMPER_BLUE)
         {
             altCheckers = false;
         }
@@ -1374,9 +1374,7 @@ public class Track1Generator
             }
             TrackSegment segment = new TrackSegment();
             LastPercent = segment.AITargetPercent = ((0.75f / 10f) + LastPercent * .5f);
-            // TrackDefaultLanes is used here as a segment type value of 10, and + 1 gives 11.
-            // Changing the lane count would change these types too.
-            segment.Type = TrackDefaultLanes;
+            segment.Type = TrackSegment.TS_180;
             segment.SegmentStart = i == 0;
             segment.SegmentEnd = (i + 1) == SegmentCount;
             segment.Difficulty = Difficulty;
@@ -1396,20 +1394,20 @@ public class Track1Generator
                 info._PositionEnd = curveEnd * perc + center + new Vector3(0, BezierOffsets[TrackDefaultLanes - j] * Tween.gaussian(bezierend), 0);
                 info._NormalStart = Vector3.up;
                 info._NormalEnd = Vector3.up;
-                info._Type = 2;
+                info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                 segment.AddSegment(info);
             }
 
             //the key to always important anyway is the first and last segment
             if (altCheckers == true)
             {
-                segment._WallLeft._Type = 0;
-                segment._WallRight._Type = 0;
+                segment._WallLeft._Type = Wall.WT_SOLID_RED;
+                segment._WallRight._Type = Wall.WT_SOLID_RED;
             }
             else
             {
-                segment._WallLeft._Type = 1;
-                segment._WallRight._Type = 1;
+                segment._WallLeft._Type = Wall.WT_SOLID_WHITE;
+                segment._WallRight._Type = Wall.WT_SOLID_WHITE;
             }
             altCheckers = !altCheckers;
 
@@ -1456,7 +1454,7 @@ public class Track1Generator
         Vector3 deriv = forward * outerRadius;
 
         bool altCheckers = true;
-        if (LS._WallLeft._Type == 0 || LS._WallLeft._Type == 2)
+        if (LS._WallLeft._Type == Wall.WT_SOLID_RED || LS._WallLeft._Type == Wall.WT_BUMPER_BLUE)
         {
             altCheckers = false;
         }
@@ -1473,7 +1471,7 @@ public class Track1Generator
             }
             TrackSegment segment = new TrackSegment();
             LastPercent = segment.AITargetPercent = ((0.75f / 10f) + LastPercent * .5f);
-            segment.Type = TrackDefaultLanes + 1;
+            segment.Type = TrackSegment.TS_180_BOOST;
             segment.SegmentStart = i == 0;
             segment.SegmentEnd = (i + 1) == SegmentCount;
             segment.Difficulty = Difficulty;
@@ -1494,13 +1492,13 @@ public class Track1Generator
                 info._PositionEnd = curveEnd * perc + center + new Vector3(0, BezierOffsets[TrackDefaultLanes - j] * Tween.sigmoidGaussian(bezierend, .4f), 0);
                 info._NormalStart = Vector3.up;
                 info._NormalEnd = Vector3.up;
-                info._Type = 2;
+                info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 
                 // On a left turn the outer side is the high lanes, so the type-3 vertices go on
                 // lanes 6-10.
                 if (j > 5 && i % TrackDefaultLanes == 5)
                 {
-                    info._Type = 3;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_BOOST;
                 }
                 segment.AddSegment(info);
             }
@@ -1508,13 +1506,13 @@ public class Track1Generator
             //the key to always important anyway is the first and last segment
             if (altCheckers == true)
             {
-                segment._WallLeft._Type = 0;
-                segment._WallRight._Type = 0;
+                segment._WallLeft._Type = Wall.WT_SOLID_RED;
+                segment._WallRight._Type = Wall.WT_SOLID_RED;
             }
             else
             {
-                segment._WallLeft._Type = 1;
-                segment._WallRight._Type = 1;
+                segment._WallLeft._Type = Wall.WT_SOLID_WHITE;
+                segment._WallRight._Type = Wall.WT_SOLID_WHITE;
             }
             altCheckers = !altCheckers;
 
@@ -1555,7 +1553,7 @@ public class Track1Generator
         LastChunk.Next = returnChunk;
 
         bool altCheckers = true;
-        if (LS._WallLeft._Type == 0 || LS._WallLeft._Type == 2)
+        if (LS._WallLeft._Type == Wall.WT_SOLID_RED || LS._WallLeft._Type == Wall.WT_BUMPER_BLUE)
         {
             altCheckers = false;
         }
@@ -1584,7 +1582,7 @@ public class Track1Generator
             TrackSegment WaterChunk = new TrackSegment();
             WaterChunk.order = i + 1 + LS.order;
             LastPercent = WaterChunk.AITargetPercent = (0.25f + LastPercent * .5f);
-            WaterChunk.Type = 6;
+            WaterChunk.Type = TrackSegment.TS_SHORT_SAND_BOOST;
             WaterChunk.SegmentStart = i == 0;
             WaterChunk.SegmentEnd = (i + 1) == ChunkCount;
             WaterChunk.Difficulty = Difficulty;
@@ -1607,7 +1605,7 @@ public class Track1Generator
                 // Rows 1-2, 6-8 and 12-14 are type 4 across the full width.
                 if (i == 1 || i == 2 || i == 6 || i == 7 || i == 8 || i == 12 || i == 13 || i == 14)
                 {
-                    info._Type = 4;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_SAND;
                 }
                 else
                 {
@@ -1621,11 +1619,11 @@ public class Track1Generator
                         // Row 0 covers lanes 3-6 at difficulty 0 and lanes 3-5 otherwise.
                         if (j > 2 && j < 6 + mod)
                         {
-                            info._Type = 3;
+                            info._Type = TrackSegment.SegmentVertexInfo.TS_BOOST;
                         }
                         else
                         {
-                            info._Type = 2;
+                            info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                         }
                            
                     }
@@ -1640,11 +1638,11 @@ public class Track1Generator
                         // 2.
                         if (j > mod - (2 - Difficulty) && j < 9 - (2 - Difficulty))
                         {
-                            info._Type = 3;
+                            info._Type = TrackSegment.SegmentVertexInfo.TS_BOOST;
                         }
                         else
                         {
-                            info._Type = 2;
+                            info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                         }
                     }
                     else if (i == 11)
@@ -1663,15 +1661,15 @@ public class Track1Generator
                         }
                         if (j > mod + start && j < 5 + start)
                         {
-                            info._Type = 3;
+                            info._Type = TrackSegment.SegmentVertexInfo.TS_BOOST;
                         }
                         else
                         {
-                            info._Type = 2;
+                            info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                         }
                     }
                     else {
-                        info._Type = 2;
+                        info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                     }
                 }
 
@@ -1682,13 +1680,13 @@ public class Track1Generator
             ////also put on walls.
             if (altCheckers == true)
             {
-                WaterChunk._WallLeft._Type = 0;
-                WaterChunk._WallRight._Type = 0;
+                WaterChunk._WallLeft._Type = Wall.WT_SOLID_RED;
+                WaterChunk._WallRight._Type = Wall.WT_SOLID_RED;
             }
             else
             {
-                WaterChunk._WallLeft._Type = 1;
-                WaterChunk._WallRight._Type = 1;
+                WaterChunk._WallLeft._Type = Wall.WT_SOLID_WHITE;
+                WaterChunk._WallRight._Type = Wall.WT_SOLID_WHITE;
             }
             altCheckers = !altCheckers;
 
@@ -1730,7 +1728,7 @@ public class Track1Generator
         LastChunk.Next = returnChunk;
 
         bool altCheckers = true;
-        if (LS._WallLeft._Type == 0 || LS._WallLeft._Type == 2)
+        if (LS._WallLeft._Type == Wall.WT_SOLID_RED || LS._WallLeft._Type == Wall.WT_BUMPER_BLUE)
         {
             altCheckers = false;
         }
@@ -1766,7 +1764,7 @@ public class Track1Generator
             TrackSegment WaterChunk = new TrackSegment();
             WaterChunk.order = i+1 + LS.order;
             LastPercent = WaterChunk.AITargetPercent = (0.25f + LastPercent * .5f);
-            WaterChunk.Type = 7;
+            WaterChunk.Type = TrackSegment.TS_SHORT_SAND_EDGE;
             WaterChunk.SegmentStart = i == 0;
             WaterChunk.SegmentEnd = (i + 1) == ChunkCount;
             WaterChunk.Difficulty = Difficulty;
@@ -1793,36 +1791,36 @@ public class Track1Generator
                     //shallow water
                     if ((j+1) == pattern[i] && pattern[i-1] < pattern[i])
                     {
-                        info._Type = 5;
+                        info._Type = TrackSegment.SegmentVertexInfo.TS_SAND_RIGHT;
                     }
                     else if ((j + 1) == pattern[i] && pattern[i + 1] < pattern[i])
                     {
-                        info._Type = 5;
+                        info._Type = TrackSegment.SegmentVertexInfo.TS_SAND_RIGHT;
                         info._FlipTextureY = true;
                     }
                     else {
-                        info._Type = 4;
+                        info._Type = TrackSegment.SegmentVertexInfo.TS_SAND;
                     }
                 }else if (j >= pattern2[i]) {
                     //mountain
                     if ((j - 1) < pattern2[i] && pattern2[i - 1] > pattern2[i])
                     {
-                        info._Type = 6;
+                        info._Type = TrackSegment.SegmentVertexInfo.TS_SAND_LEFT;
                     }
                     else if ((j - 1) < pattern2[i] && pattern2[i + 1] > pattern2[i])
                     {
-                        info._Type = 6;
+                        info._Type = TrackSegment.SegmentVertexInfo.TS_SAND_LEFT;
                         info._FlipTextureY = true;
                     }
                     else
                     {
-                        info._Type = 4;
+                        info._Type = TrackSegment.SegmentVertexInfo.TS_SAND;
                     }
                 }
                 else
                 {
                     //regular track
-                    info._Type = 2;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                 }
 
                 WaterChunk.AddSegment(info);
@@ -1831,13 +1829,13 @@ public class Track1Generator
             ////also put on walls.
             if (altCheckers == true)
             {
-                WaterChunk._WallLeft._Type = 0;
-                WaterChunk._WallRight._Type = 0;
+                WaterChunk._WallLeft._Type = Wall.WT_SOLID_RED;
+                WaterChunk._WallRight._Type = Wall.WT_SOLID_RED;
             }
             else
             {
-                WaterChunk._WallLeft._Type = 1;
-                WaterChunk._WallRight._Type = 1;
+                WaterChunk._WallLeft._Type = Wall.WT_SOLID_WHITE;
+                WaterChunk._WallRight._Type = Wall.WT_SOLID_WHITE;
             }
             altCheckers = !altCheckers;
 
@@ -1879,7 +1877,7 @@ public class Track1Generator
         LastChunk.Next = returnChunk;
 
         bool altCheckers = true;
-        if (LS._WallLeft._Type == 0 || LS._WallLeft._Type == 2)
+        if (LS._WallLeft._Type == Wall.WT_SOLID_RED || LS._WallLeft._Type == Wall.WT_BUMPER_BLUE)
         {
             altCheckers = false;
         }
@@ -1929,7 +1927,7 @@ public class Track1Generator
             WaterChunk.order = i+1 + LS.order;
             LastPercent = WaterChunk.AITargetPercent = (0.25f + LastPercent * .5f);
             WaterChunk.NoOffset = true;
-            WaterChunk.Type = 5;
+            WaterChunk.Type = TrackSegment.TS_SHORT_THIN;
             WaterChunk.SegmentStart = i == 0;
             WaterChunk.SegmentEnd = (i + 1) == ChunkCount;
             WaterChunk.Difficulty = Difficulty;
@@ -1961,7 +1959,7 @@ public class Track1Generator
 
                 info._FlipTextureY = false;
 
-                info._Type = 2;
+                info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 
                 WaterChunk.AddSegment(info);
             }
@@ -1969,13 +1967,13 @@ public class Track1Generator
             ////also put on walls.
             if (altCheckers == true)
             {
-                WaterChunk._WallLeft._Type = 0;
-                WaterChunk._WallRight._Type = 0;
+                WaterChunk._WallLeft._Type = Wall.WT_SOLID_RED;
+                WaterChunk._WallRight._Type = Wall.WT_SOLID_RED;
             }
             else
             {
-                WaterChunk._WallLeft._Type = 1;
-                WaterChunk._WallRight._Type = 1;
+                WaterChunk._WallLeft._Type = Wall.WT_SOLID_WHITE;
+                WaterChunk._WallRight._Type = Wall.WT_SOLID_WHITE;
             }
             altCheckers = !altCheckers;
 
@@ -2017,7 +2015,7 @@ public class Track1Generator
         LastChunk.Next = returnChunk;
 
         bool altCheckers = true;
-        if (LS._WallLeft._Type == 0 || LS._WallLeft._Type == 2)
+        if (LS._WallLeft._Type == Wall.WT_SOLID_RED || LS._WallLeft._Type == Wall.WT_BUMPER_BLUE)
         {
             altCheckers = false;
         }
@@ -2093,20 +2091,20 @@ public class Track1Generator
             ramp.NoOffset = true;
             // The AI target is reset to the centre here, not blended.
             LastPercent = ramp.AITargetPercent = 0.5f;
-            ramp.Type = 3;
+            ramp.Type = TrackSegment.TS_MID_SAND_JUMP;
             ramp.SegmentStart = i == 0;
             ramp.SegmentEnd = (i + 1) == ChunkCount;
             ramp.Difficulty = Difficulty;
 
             if (altCheckers == true)
             {
-                ramp._WallLeft._Type = 0;
-                ramp._WallRight._Type = 0;
+                ramp._WallLeft._Type = Wall.WT_SOLID_RED;
+                ramp._WallRight._Type = Wall.WT_SOLID_RED;
             }
             else
             {
-                ramp._WallLeft._Type = 1;
-                ramp._WallRight._Type = 1;
+                ramp._WallLeft._Type = Wall.WT_SOLID_WHITE;
+                ramp._WallRight._Type = Wall.WT_SOLID_WHITE;
             }
 
             ramp.order = LS.order + i + 1;
@@ -2142,36 +2140,36 @@ public class Track1Generator
                     // difficulty 2.
                     if ( j > (1+Difficulty) && j < (8-Difficulty))
                     {
-                        info._Type = 3;
+                        info._Type = TrackSegment.SegmentVertexInfo.TS_BOOST;
                     }
                     else
                     {
-                        info._Type = 2;
+                        info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                     }
                     
                 }else if (i >= 6 && i < 24)
                 {
                     // Segments 6-23 form the raised section. The first and last use end types 11
                     // and 12, and the segments between use wall type 6.
-                    info._Type = TrackDefaultLanes;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_HOLE;
                     if (i == 6)
                     {
-                        info._Type = TrackDefaultLanes + 1;
+                        info._Type = TrackSegment.SegmentVertexInfo.TS_HOLE_START;
                     }
                     else if (i == 23)
                     {
-                        info._Type = TrackDefaultLanes + 2;
+                        info._Type = TrackSegment.SegmentVertexInfo.TS_HOLE_END;
                     }
                     else
                     {
-                        ramp._WallLeft._Type = 6;
-                        ramp._WallRight._Type = 6;
+                        ramp._WallLeft._Type = Wall.WT_NONE;
+                        ramp._WallRight._Type = Wall.WT_NONE;
                     }
                     
                 }
                 else
                 {
-                    info._Type = 2;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                 }
 
                 ramp.AddSegment(info);
@@ -2217,7 +2215,7 @@ public class Track1Generator
         // The start value is the inverse of the other pieces because the flag is toggled before
         // its first use. The first segment still gets the wall type opposite the previous one.
         bool altCheckers = false;
-        if (LS._WallLeft._Type == 0 || LS._WallLeft._Type == 2)
+        if (LS._WallLeft._Type == Wall.WT_SOLID_RED || LS._WallLeft._Type == Wall.WT_BUMPER_BLUE)
         {
             altCheckers = true;
         }
@@ -2304,7 +2302,7 @@ public class Track1Generator
             //accumulate and deploy next chunk
             TrackSegment WaterChunk = new TrackSegment();
             LastPercent = WaterChunk.AITargetPercent = 0.25f + LastPercent * .5f;
-            WaterChunk.Type = TrackDefaultLanes + 2;
+            WaterChunk.Type = TrackSegment.TS_MID_BLOCKS;
             WaterChunk.SegmentStart = i == 0;
             WaterChunk.SegmentEnd = (i + 1) == ChunkCount;
             WaterChunk.Difficulty = Difficulty;
@@ -2325,10 +2323,10 @@ public class Track1Generator
                 info._NormalStart = Vector3.up;
                 info._NormalEnd = Vector3.up;
 
-                info._Type = 2;
+                info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                 if (WaterChunk.order == -1)
                 {
-                    info._Type = 1;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_CHECKER;
                 }
 
                 WaterChunk.AddSegment(info);
@@ -2337,13 +2335,13 @@ public class Track1Generator
             ////also put on walls.
             if (altCheckers == true)
             {
-                WaterChunk._WallLeft._Type = 0;
-                WaterChunk._WallRight._Type = 0;
+                WaterChunk._WallLeft._Type = Wall.WT_SOLID_RED;
+                WaterChunk._WallRight._Type = Wall.WT_SOLID_RED;
             }
             else
             {
-                WaterChunk._WallLeft._Type = 1;
-                WaterChunk._WallRight._Type = 1;
+                WaterChunk._WallLeft._Type = Wall.WT_SOLID_WHITE;
+                WaterChunk._WallRight._Type = Wall.WT_SOLID_WHITE;
             }
 
             //end caps if needed
@@ -2385,7 +2383,7 @@ public class Track1Generator
         LastChunk.Next = returnChunk;
 
         bool altCheckers = true;
-        if (LS._WallLeft._Type == 0 || LS._WallLeft._Type == 2)
+        if (LS._WallLeft._Type == Wall.WT_SOLID_RED || LS._WallLeft._Type == Wall.WT_BUMPER_BLUE)
         {
             altCheckers = false;
         }
@@ -2474,7 +2472,7 @@ public class Track1Generator
             //accumulate and deploy next chunk
             TrackSegment WaterChunk = new TrackSegment();
             LastPercent = WaterChunk.AITargetPercent = 0.25f + LastPercent * .5f;
-            WaterChunk.Type = 4;
+            WaterChunk.Type = TrackSegment.TS_MID_THREE_HILLS;
             WaterChunk.SegmentStart = i == 0;
             WaterChunk.SegmentEnd = (i + 1) == ChunkCount;
             WaterChunk.Difficulty = Difficulty;
@@ -2514,38 +2512,38 @@ public class Track1Generator
                             if (j == 0)
                             {
                                 info._FlipTextureY = true;
-                                info._Type = 5;
+                                info._Type = TrackSegment.SegmentVertexInfo.TS_SAND_RIGHT;
                             }
                             else
                             {
                                 info._FlipTextureY = true;
-                                info._Type = 6;
+                                info._Type = TrackSegment.SegmentVertexInfo.TS_SAND_LEFT;
                             }
                         }
                         else if ((perc1 - (1f / ChunkCount)) <= .25f)
                         {
                             if (j == 0)
                             {
-                                info._Type = 5;
+                                info._Type = TrackSegment.SegmentVertexInfo.TS_SAND_RIGHT;
                             }
                             else
                             {
-                                info._Type = 6;
+                                info._Type = TrackSegment.SegmentVertexInfo.TS_SAND_LEFT;
                             }
                         }
                         else
                         {
-                            info._Type = 4;
+                            info._Type = TrackSegment.SegmentVertexInfo.TS_SAND;
                         }
                     }
                     else
                     {
-                        info._Type = 2;
+                        info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                     }
                 }
                 else
                 {
-                    info._Type = 2;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                 }
                 WaterChunk.AddSegment(info);
             }
@@ -2553,13 +2551,13 @@ public class Track1Generator
             ////also put on walls.
             if (altCheckers == true)
             {
-                WaterChunk._WallLeft._Type = 0;
-                WaterChunk._WallRight._Type = 0;
+                WaterChunk._WallLeft._Type = Wall.WT_SOLID_RED;
+                WaterChunk._WallRight._Type = Wall.WT_SOLID_RED;
             }
             else
             {
-                WaterChunk._WallLeft._Type = 1;
-                WaterChunk._WallRight._Type = 1;
+                WaterChunk._WallLeft._Type = Wall.WT_SOLID_WHITE;
+                WaterChunk._WallRight._Type = Wall.WT_SOLID_WHITE;
             }
             altCheckers = !altCheckers;
 
@@ -2602,7 +2600,7 @@ public class Track1Generator
         LastChunk.Next = returnChunk;
 
         bool altCheckers = true;
-        if (LS._WallLeft._Type == 0 || LS._WallLeft._Type == 2)
+        if (LS._WallLeft._Type == Wall.WT_SOLID_RED || LS._WallLeft._Type == Wall.WT_BUMPER_BLUE)
         {
             altCheckers = false;
         }
@@ -2669,7 +2667,7 @@ public class Track1Generator
             TrackSegment WaterChunk = new TrackSegment();
             WaterChunk.order = i + 1 + LS.order;
             LastPercent = WaterChunk.AITargetPercent = 0.25f + LastPercent * .5f;
-            WaterChunk.Type = 2;
+            WaterChunk.Type = TrackSegment.TS_LONG_HILLS;
             WaterChunk.SegmentStart = i == 0;
             WaterChunk.SegmentEnd = (i + 1) == ChunkCount;
             WaterChunk.Difficulty = Difficulty;
@@ -2696,11 +2694,11 @@ public class Track1Generator
 
                 if (((i == 30 && j > 5) || (i == 19 && j < 4) || (i == 7 && j > 5)))
                 {
-                    info._Type = 2;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                 }
                 else
                 {
-                    info._Type = 2;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                 }
 
                 WaterChunk.AddSegment(info);
@@ -2709,13 +2707,13 @@ public class Track1Generator
             ////also put on walls.
             if (altCheckers == true)
             {
-                WaterChunk._WallLeft._Type = 0;
-                WaterChunk._WallRight._Type = 0;
+                WaterChunk._WallLeft._Type = Wall.WT_SOLID_RED;
+                WaterChunk._WallRight._Type = Wall.WT_SOLID_RED;
             }
             else
             {
-                WaterChunk._WallLeft._Type = 1;
-                WaterChunk._WallRight._Type = 1;
+                WaterChunk._WallLeft._Type = Wall.WT_SOLID_WHITE;
+                WaterChunk._WallRight._Type = Wall.WT_SOLID_WHITE;
             }
             altCheckers = !altCheckers;
 
@@ -2758,7 +2756,7 @@ public class Track1Generator
         LastChunk.Next = returnChunk;
 
         bool altCheckers = true;
-        if (LS._WallLeft._Type == 0 || LS._WallLeft._Type == 2)
+        if (LS._WallLeft._Type == Wall.WT_SOLID_RED || LS._WallLeft._Type == Wall.WT_BUMPER_BLUE)
         {
             altCheckers = false;
         }
@@ -2827,7 +2825,7 @@ public class Track1Generator
             // formed. It is set directly, not blended.
             LastPercent = Chunk.AITargetPercent = 0.5f - left1 * .25f * min2 * min1;
             Chunk.NoOffset = (Difficulty == 2);
-            Chunk.Type = 1;
+            Chunk.Type = TrackSegment.TS_LONG_WAVY_TUBE;
             Chunk.SegmentStart = i == 0;
             Chunk.SegmentEnd = (i + 1) == ChunkCount;
             Chunk.Difficulty = Difficulty;
@@ -2864,7 +2862,7 @@ public class Track1Generator
                 if ((j == 0 || j == (TrackDefaultLanes - 1)) && i != 0 && i != (ChunkCount - 1))
                 {
                     //walls it is!
-                    info._Type = TrackDefaultLanes-1;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_OPEN_EDGE;
                 }
                 else
                 {
@@ -2872,16 +2870,16 @@ public class Track1Generator
                     {
                         if (i % TrackDefaultLanes == 7 && j == 5)
                         {
-                            info._Type = 3;
+                            info._Type = TrackSegment.SegmentVertexInfo.TS_BOOST;
                         }
                         else
                         {
-                            info._Type = 2;
+                            info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                         }
                     }
                     else
                     {
-                        info._Type = 2;
+                        info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                     }
 
                 }
@@ -2895,17 +2893,17 @@ public class Track1Generator
             {
                 if (altCheckers == true)
                 {
-                    Chunk._WallRight._Type = Chunk._WallLeft._Type = 0;
+                    Chunk._WallRight._Type = Chunk._WallLeft._Type = Wall.WT_SOLID_RED;
                 }
                 else
                 {
-                    Chunk._WallRight._Type = Chunk._WallLeft._Type = 1;
+                    Chunk._WallRight._Type = Chunk._WallLeft._Type = Wall.WT_SOLID_WHITE;
                 }
             }
             else
             {
-                Chunk._WallRight._Type = 5;
-                Chunk._WallLeft._Type = 4;
+                Chunk._WallRight._Type = Wall.WT_OPEN_RIGHT;
+                Chunk._WallLeft._Type = Wall.WT_OPEN_LEFT;
             }
             
             altCheckers = !altCheckers;

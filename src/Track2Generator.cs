@@ -85,7 +85,7 @@ public class Track2Generator {
 		UnityEngine.Random.seed = seed;
 
 		// Set new track chunk grid size
-		MainScript.TrackChunkGrid = new TrackChunk[30, 30];
+		MainScript.TrackChunkGrid = new TrackChunk[MainScript.TrackGridSize, MainScript.TrackGridSize];
 
 		// Reset starting chunk
 		MainScript.StartChunk = null;
@@ -452,11 +452,11 @@ public class Track2Generator {
 					_PositionEnd = VertexEnd,
 					_NormalStart = Vector3.up, 
 					_NormalEnd = Vector3.up,
-					_Type = 2
+					_Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT
 				};
 				// Only the final row, order -1, gets type 1. Every other start line row is type 2.
 				if (NewSegment.order == -1)
-					info._Type = 1;
+					info._Type = TrackSegment.SegmentVertexInfo.TS_CHECKER;
 				NewSegment.AddSegment (info);
 			}
 			if (WallFlip) {
@@ -544,7 +544,7 @@ public class Track2Generator {
                     _PositionEnd = VertexEnd,
                     _NormalStart = Vector3.up,
                     _NormalEnd = Vector3.up,
-                    _Type = 2
+                    _Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT
                 });
             }
             // Both branches set the same fenced walls. The end rows are then overridden with
@@ -655,19 +655,19 @@ public class Track2Generator {
                     // Speed up
                     Color mapColor2 = HeightMap.GetPixel(x, z);
                     if (mapColor2.b > 0.7f) {
-                        info._Type = 12;
+                        info._Type = TrackSegment.SegmentVertexInfo.TS_HOLE_END;
                     } else if (mapColor2.b > 0.5f) {
-                        info._Type = 10;
+                        info._Type = TrackSegment.SegmentVertexInfo.TS_HOLE;
                     } else {
-                        info._Type = 11;
+                        info._Type = TrackSegment.SegmentVertexInfo.TS_HOLE_START;
                     }
                     hasSpeedUp = true;
                 } else {
                     Color mapColor2 = HeightMap.GetPixel(x, z);
                     if (mapColor2.g > 0.2f) {
-                        info._Type = 3;
+                        info._Type = TrackSegment.SegmentVertexInfo.TS_BOOST;
                     } else {
-                        info._Type = 2;
+                        info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                     }
                 }
                 NewSegment.AddSegment(info);
@@ -766,9 +766,9 @@ public class Track2Generator {
 				info._NormalStart = Vector3.up;
 				info._NormalEnd = Vector3.up;
 				if (HeightMap.GetPixel(x, z).g > 0.4f) {
-					info._Type = 3;
+					info._Type = TrackSegment.SegmentVertexInfo.TS_BOOST;
 				} else {
-					info._Type = 2;
+					info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 				}
 				NewSegment.AddSegment(info);
 			}
@@ -856,9 +856,9 @@ public class Track2Generator {
 				info._NormalStart = Vector3.up;
 				info._NormalEnd = Vector3.up;
 				if (HeightMap.GetPixel(x, z).g > 0.4f) {
-					info._Type = 3;
+					info._Type = TrackSegment.SegmentVertexInfo.TS_BOOST;
 				} else {
-					info._Type = 2;
+					info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 				}
 				NewSegment.AddSegment(info);
 			}
@@ -948,9 +948,9 @@ public class Track2Generator {
 				// Column index 9 - x mirrors the map for this leftward shift. x = 10 reads column
 				// -1.
 				if (HeightMap.GetPixel(TrackDefaultLanes-x-1, z).g > 0.2f) {
-					info._Type = 3;
+					info._Type = TrackSegment.SegmentVertexInfo.TS_BOOST;
 				} else {
-					info._Type = 2;
+					info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 				}
 				NewSegment.AddSegment(info);
 			}
@@ -1048,10 +1048,10 @@ public class Track2Generator {
                 info._NormalEnd = Vector3.up;
                 // Green above 0.2 marks type 3 and also sets _NoSmoothEnd on the whole segment.
                 if (HeightMap.GetPixel(z, x).g > 0.2f && Difficulty > 0) {
-                    info._Type = 3;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_BOOST;
                     NewSegment._NoSmoothEnd = true;
                 } else {
-                    info._Type = 2;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                 }
                 NewSegment.AddSegment(info);
             }
@@ -1136,10 +1136,10 @@ public class Track2Generator {
                 info._NormalStart = Vector3.up;
                 info._NormalEnd = Vector3.up;
                 if (HeightMap.GetPixel(z, x).g > 0.2f) {
-                    info._Type = 3;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_BOOST;
                     NewSegment._NoSmoothEnd = true;
                 } else {
-                    info._Type = 2;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                 }
                 NewSegment.AddSegment(info);
             }
@@ -1225,10 +1225,10 @@ public class Track2Generator {
                 info._NormalStart = Vector3.up;
                 info._NormalEnd = Vector3.up;
                 if (HeightMap.GetPixel(z, x).g > 0.2f) {
-                    info._Type = 3;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_BOOST;
                     NewSegment._NoSmoothEnd = true;
                 } else {
-                    info._Type = 2;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                 }
                 NewSegment.AddSegment(info);
             }
@@ -1319,10 +1319,10 @@ public class Track2Generator {
                 // The type check reads column 9 - z, which is one column further over than the
                 // height read at 10 - z. For z = 10 that column is -1.
                 if (HeightMap.GetPixel(TrackDefaultLanes - z - 1, x).g > 0.2f && Difficulty > 0) {
-                    info._Type = 3;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_BOOST;
                     NewSegment._NoSmoothEnd = true;
                 } else {
-                    info._Type = 2;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                 }
                 NewSegment.AddSegment(info);
             }
@@ -1408,10 +1408,10 @@ public class Track2Generator {
                 info._NormalStart = Vector3.up;
                 info._NormalEnd = Vector3.up;
                 if (HeightMap.GetPixel(TrackDefaultLanes - z - 1, x).g > 0.2f) {
-                    info._Type = 3;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_BOOST;
                     NewSegment._NoSmoothEnd = true;
                 } else {
-                    info._Type = 2;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                 }
                 NewSegment.AddSegment(info);
             }
@@ -1497,10 +1497,10 @@ public class Track2Generator {
                 info._NormalStart = Vector3.up;
                 info._NormalEnd = Vector3.up;
                 if (HeightMap.GetPixel(TrackDefaultLanes - z - 1, x).g > 0.2f) {
-                    info._Type = 3;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_BOOST;
                     NewSegment._NoSmoothEnd = true;
                 } else {
-                    info._Type = 2;
+                    info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                 }
                 NewSegment.AddSegment(info);
             }

@@ -61,7 +61,7 @@ public class TutorialTrackGenerator {
 		
 		// The chunk grid is rebuilt on every call so that pieces from an earlier track do not
 		// remain registered.
-		MainScript.TrackChunkGrid = new TrackChunk[30, 30];
+		MainScript.TrackChunkGrid = new TrackChunk[MainScript.TrackGridSize, MainScript.TrackGridSize];
 		MainScript.StartChunk = null;
 
 		// Sequences and indices are cleared so each build starts a fresh shuffle bag instead of
@@ -366,7 +366,7 @@ public class TutorialTrackGenerator {
 			track = new TrackSegment();
 			
 			track.AITargetPercent = SmoothPercent;
-			track.Type = 0;
+			track.Type = TrackSegment.TS_START;
 			track.SegmentStart = (i == 0);
 			track.SegmentEnd = (i + 1 == segmentCount);
 			track.Difficulty = 0;
@@ -385,20 +385,20 @@ public class TutorialTrackGenerator {
 				v._PositionEnd = p2;
 				v._NormalStart = Vector3.up;
 				v._NormalEnd = Vector3.up;
-				v._Type = 2;
+				v._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 				// Only the final start-line segment, order -1, gets vertex type 1 across its
 				// lanes.
 				if (track.order == -1)
-					v._Type = 1;
+					v._Type = TrackSegment.SegmentVertexInfo.TS_CHECKER;
 				track.AddSegment(v);
 			}
 			
 			if (colorWhite) {
-				track._WallLeft._Type = 0;
-				track._WallRight._Type = 0;
+				track._WallLeft._Type = Wall.WT_SOLID_RED;
+				track._WallRight._Type = Wall.WT_SOLID_RED;
 			} else {
-				track._WallLeft._Type = 1;
-				track._WallRight._Type = 1;
+				track._WallLeft._Type = Wall.WT_SOLID_WHITE;
+				track._WallRight._Type = Wall.WT_SOLID_WHITE;
 			}
 			
 			// Caps sit at the left start and the right end of the first segment and are mirrored
@@ -449,7 +449,7 @@ public class TutorialTrackGenerator {
 		bool colorWhite = true;
 		// Carries the wall stripe on from the previous segment: a white or type-2 wall there means
 		// this piece starts on the other color.
-		if (firstTrackSegment._WallLeft._Type == 0 || firstTrackSegment._WallLeft._Type == 2)
+		if (firstTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || firstTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE)
 			colorWhite = false;
 		for (int i = 0; i < segmentCount; i++) {
 			TrackSegment track = new TrackSegment();
@@ -457,7 +457,7 @@ public class TutorialTrackGenerator {
 			// + 0.5x, so x = 0.15. Starting from 0.5 the values run 0.325, 0.2375, and so on. AI
 			// targets therefore drift toward the lane-0 side through left turns.
 			lastSmooth = track.AITargetPercent = SmoothPercent * 0.15f + lastSmooth * SmoothPercent;
-			track.Type = 8;
+			track.Type = TrackSegment.TS_90;
 			track.SegmentStart = (i == 0);
 			track.SegmentEnd = (i + 1 == segmentCount);
 			track.Difficulty = Difficulty;
@@ -480,16 +480,16 @@ public class TutorialTrackGenerator {
 					_PositionEnd = nextPoint * t + center, 
 					_NormalStart = Vector3.up, 
 					_NormalEnd = Vector3.up, 
-					_Type = 2
+					_Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT
 				});
 			}
 			
 			if (colorWhite) {
-				track._WallLeft._Type = 0;
-				track._WallRight._Type = 0;
+				track._WallLeft._Type = Wall.WT_SOLID_RED;
+				track._WallRight._Type = Wall.WT_SOLID_RED;
 			} else {
-				track._WallLeft._Type = 1;
-				track._WallRight._Type = 1;
+				track._WallLeft._Type = Wall.WT_SOLID_WHITE;
+				track._WallRight._Type = Wall.WT_SOLID_WHITE;
 			}
 			
 			colorWhite = !colorWhite;
@@ -534,12 +534,12 @@ public class TutorialTrackGenerator {
 		Vector3 left = intersectionForward * radius;
 		
 		bool colorWhite = true;
-		if (firstTrackSegment._WallLeft._Type == 0 || firstTrackSegment._WallLeft._Type == 2)
+		if (firstTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || firstTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE)
 			colorWhite = false;
 		for (int i = 0; i < segmentCount; i++) {
 			TrackSegment track = new TrackSegment();
 			lastSmooth = track.AITargetPercent = SmoothPercent * 0.35f + lastSmooth * SmoothPercent;
-			track.Type = 9;
+			track.Type = TrackSegment.TS_90_SAND;
 			track.NoOffset = true;
 			track.SegmentStart = (i == 0);
 			track.SegmentEnd = (i + 1 == segmentCount);
@@ -570,29 +570,29 @@ public class TutorialTrackGenerator {
 					// low-side lane. The texture is flipped at the exit row so the edge art faces
 					// the right way.
 					if (i == 3 + Difficulty || i == 17 - Difficulty) {
-						segmentInfo._Type = 4;
+						segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_SAND;
 						if (j == 9 - Difficulty)
-							segmentInfo._Type = 6;
+							segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_SAND_LEFT;
 						else if (j == 0 + Difficulty)
-							segmentInfo._Type = 5;
+							segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_SAND_RIGHT;
 						
 						if (i == 17 - Difficulty)
 							segmentInfo._FlipTextureY = true;
 					} else {
-						segmentInfo._Type = 4;
+						segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_SAND;
 					}
 				} else {
-					segmentInfo._Type = 2;
+					segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 				}
 				track.AddSegment(segmentInfo);
 			}
 			
 			if (colorWhite) {
-				track._WallLeft._Type = 0;
-				track._WallRight._Type = 0;
+				track._WallLeft._Type = Wall.WT_SOLID_RED;
+				track._WallRight._Type = Wall.WT_SOLID_RED;
 			} else {
-				track._WallLeft._Type = 1;
-				track._WallRight._Type = 1;
+				track._WallLeft._Type = Wall.WT_SOLID_WHITE;
+				track._WallRight._Type = Wall.WT_SOLID_WHITE;
 			}
 			
 			colorWhite = !colorWhite;
@@ -639,14 +639,14 @@ public class TutorialTrackGenerator {
 		Vector3 left = intersectionForward * radius;
 		
 		bool colorWhite = true;
-		if (firstTrackSegment._WallLeft._Type == 0 || firstTrackSegment._WallLeft._Type == 2)
+		if (firstTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || firstTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE)
 			colorWhite = false;
 		for (int i = 0; i < segmentCount; i++) {
 			TrackSegment track = new TrackSegment();
 			// The smoothing fixed point is 0.85, so the AI target drifts toward the lane-10 side
 			// through right turns.
 			lastSmooth = track.AITargetPercent = SmoothPercent * 0.85f + lastSmooth * SmoothPercent;
-			track.Type = 8;
+			track.Type = TrackSegment.TS_90;
 			track.SegmentStart = (i == 0);
 			track.SegmentEnd = (i + 1 == segmentCount);
 			track.Difficulty = Difficulty;
@@ -668,16 +668,16 @@ public class TutorialTrackGenerator {
 					_PositionEnd = nextPoint * t + center, 
 					_NormalStart = Vector3.up, 
 					_NormalEnd = Vector3.up, 
-					_Type = 2
+					_Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT
 				});
 			}
 			
 			if (colorWhite) {
-				track._WallLeft._Type = 0;
-				track._WallRight._Type = 0;
+				track._WallLeft._Type = Wall.WT_SOLID_RED;
+				track._WallRight._Type = Wall.WT_SOLID_RED;
 			} else {
-				track._WallLeft._Type = 1;
-				track._WallRight._Type = 1;
+				track._WallLeft._Type = Wall.WT_SOLID_WHITE;
+				track._WallRight._Type = Wall.WT_SOLID_WHITE;
 			}
 			
 			colorWhite = !colorWhite;
@@ -722,13 +722,13 @@ public class TutorialTrackGenerator {
 		Vector3 left = intersectionForward * radius;
 		
 		bool colorWhite = true;
-		if (firstTrackSegment._WallLeft._Type == 0 || firstTrackSegment._WallLeft._Type == 2)
+		if (firstTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || firstTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE)
 			colorWhite = false;
 		for (int i = 0; i < segmentCount; i++) {
 			TrackSegment track = new TrackSegment();
 			lastSmooth = track.AITargetPercent = SmoothPercent * 0.65f + lastSmooth * SmoothPercent;
 			track.NoOffset = true;
-			track.Type = 9;
+			track.Type = TrackSegment.TS_90_SAND;
 			track.SegmentStart = (i == 0);
 			track.SegmentEnd = (i + 1 == segmentCount);
 			track.Difficulty = Difficulty;
@@ -751,29 +751,29 @@ public class TutorialTrackGenerator {
 				
 				if ((j < 1 + Difficulty || j > 8 - Difficulty) && i > 2 + Difficulty && i < 18 - Difficulty) {
 					if (i == 3 + Difficulty || i == 17 - Difficulty) {
-						segmentInfo._Type = 4;
+						segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_SAND;
 						if (j == 9 - Difficulty)
-							segmentInfo._Type = 6;
+							segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_SAND_LEFT;
 						else if (j == 0 + Difficulty)
-							segmentInfo._Type = 5;
+							segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_SAND_RIGHT;
 						
 						if (i == 17 - Difficulty)
 							segmentInfo._FlipTextureY = true;
 					} else {
-						segmentInfo._Type = 4;
+						segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_SAND;
 					}
 				} else {
-					segmentInfo._Type = 2;
+					segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 				}
 				track.AddSegment(segmentInfo);
 			}
 			
 			if (colorWhite) {
-				track._WallLeft._Type = 0;
-				track._WallRight._Type = 0;
+				track._WallLeft._Type = Wall.WT_SOLID_RED;
+				track._WallRight._Type = Wall.WT_SOLID_RED;
 			} else {
-				track._WallLeft._Type = 1;
-				track._WallRight._Type = 1;
+				track._WallLeft._Type = Wall.WT_SOLID_WHITE;
+				track._WallRight._Type = Wall.WT_SOLID_WHITE;
 			}
 			
 			colorWhite = !colorWhite;
@@ -818,7 +818,7 @@ public class TutorialTrackGenerator {
 		Vector3 left = intersectionForward * radius;
 		
 		bool colorWhite = true;
-		if (firstTrackSegment._WallLeft._Type == 0 || firstTrackSegment._WallLeft._Type == 2)
+		if (firstTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || firstTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE)
 			colorWhite = false;
 		for (int i = 0; i < segmentCount; i++) {
 			// After 20 segments the first chunk is registered and a linked second chunk continues
@@ -832,8 +832,7 @@ public class TutorialTrackGenerator {
 			}
 			TrackSegment track = new TrackSegment();
 			lastSmooth = track.AITargetPercent = SmoothPercent * 0.85f + lastSmooth * SmoothPercent;
-			// TrackDefaultLanes is used here as the segment type value 10.
-			track.Type = TrackDefaultLanes;
+			track.Type = TrackSegment.TS_180;
 			track.SegmentStart = (i == 0);
 			track.SegmentEnd = (i + 1 == segmentCount);
 			track.Difficulty = Difficulty;
@@ -858,16 +857,16 @@ public class TutorialTrackGenerator {
 					_PositionEnd = nextPoint * t + center + new Vector3(0, heightMul[j] * Tween.gaussian(nextPos), 0), 
 					_NormalStart = Vector3.up, 
 					_NormalEnd = Vector3.up, 
-					_Type = 2
+					_Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT
 				});
 			}
 			
 			if (colorWhite) {
-				track._WallLeft._Type = 0;
-				track._WallRight._Type = 0;
+				track._WallLeft._Type = Wall.WT_SOLID_RED;
+				track._WallRight._Type = Wall.WT_SOLID_RED;
 			} else {
-				track._WallLeft._Type = 1;
-				track._WallRight._Type = 1;
+				track._WallLeft._Type = Wall.WT_SOLID_WHITE;
+				track._WallRight._Type = Wall.WT_SOLID_WHITE;
 			}
 			
 			colorWhite = !colorWhite;
@@ -912,7 +911,7 @@ public class TutorialTrackGenerator {
 		Vector3 left = intersectionForward * radius;
 		
 		bool colorWhite = true;
-		if (firstTrackSegment._WallLeft._Type == 0 || firstTrackSegment._WallLeft._Type == 2)
+		if (firstTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || firstTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE)
 			colorWhite = false;
 		for (int i = 0; i < segmentCount; i++) {
 			if (i == 20) { //Switch chunks
@@ -924,7 +923,7 @@ public class TutorialTrackGenerator {
 			}
 			TrackSegment track = new TrackSegment();
 			lastSmooth = track.AITargetPercent = SmoothPercent * 0.85f + lastSmooth * SmoothPercent;
-			track.Type = 11;
+			track.Type = TrackSegment.TS_180_BOOST;
 			track.SegmentStart = (i == 0);
 			track.SegmentEnd = (i + 1 == segmentCount);
 			track.Difficulty = Difficulty;
@@ -946,23 +945,23 @@ public class TutorialTrackGenerator {
 				segmentInfo._PositionEnd = nextPoint * t + center + new Vector3(0, heightMul[j] * Tween.sigmoidGaussian(nextPos, 0.4f), 0);
 				segmentInfo._NormalStart = Vector3.up;
 				segmentInfo._NormalEnd = Vector3.up;
-				segmentInfo._Type = 2;
+				segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 				// Marks lane 4 as a crease vertex in the banked surface.
 				segmentInfo._Crease = j == 4;
 				// Boost pads (type 3) on lanes 0..3 at segments 5, 15, 25 and 35, one every ten
 				// segments.
 				if (i % TrackDefaultLanes == 5 && j < 4) {
-					segmentInfo._Type = 3;
+					segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_BOOST;
 				}
 				track.AddSegment(segmentInfo);
 			}
 			
 			if (colorWhite) {
-				track._WallLeft._Type = 0;
-				track._WallRight._Type = 0;
+				track._WallLeft._Type = Wall.WT_SOLID_RED;
+				track._WallRight._Type = Wall.WT_SOLID_RED;
 			} else {
-				track._WallLeft._Type = 1;
-				track._WallRight._Type = 1;
+				track._WallLeft._Type = Wall.WT_SOLID_WHITE;
+				track._WallRight._Type = Wall.WT_SOLID_WHITE;
 			}
 			
 			colorWhite = !colorWhite;
@@ -1005,7 +1004,7 @@ public class TutorialTrackGenerator {
 		Vector3 left = intersectionForward * radius;
 		
 		bool colorWhite = true;
-		if (firstTrackSegment._WallLeft._Type == 0 || firstTrackSegment._WallLeft._Type == 2)
+		if (firstTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || firstTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE)
 			colorWhite = false;
 		for (int i = 0; i < segmentCount; i++) {
 			if (i == 20) { //Switch chunks
@@ -1017,7 +1016,7 @@ public class TutorialTrackGenerator {
 			}
 			TrackSegment track = new TrackSegment();
 			lastSmooth = track.AITargetPercent = SmoothPercent * 0.15f + lastSmooth * SmoothPercent;
-			track.Type = TrackDefaultLanes;
+			track.Type = TrackSegment.TS_180;
 			track.SegmentStart = (i == 0);
 			track.SegmentEnd = (i + 1 == segmentCount);
 			track.Difficulty = Difficulty;
@@ -1039,16 +1038,16 @@ public class TutorialTrackGenerator {
 					_PositionEnd = nextPoint * t + center + new Vector3(0, heightMul[10 - j] * Tween.gaussian(nextPos), 0), 
 					_NormalStart = Vector3.up, 
 					_NormalEnd = Vector3.up, 
-					_Type = 2
+					_Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT
 				});
 			}
 			
 			if (colorWhite) {
-				track._WallLeft._Type = 0;
-				track._WallRight._Type = 0;
+				track._WallLeft._Type = Wall.WT_SOLID_RED;
+				track._WallRight._Type = Wall.WT_SOLID_RED;
 			} else {
-				track._WallLeft._Type = 1;
-				track._WallRight._Type = 1;
+				track._WallLeft._Type = Wall.WT_SOLID_WHITE;
+				track._WallRight._Type = Wall.WT_SOLID_WHITE;
 			}
 			
 			colorWhite = !colorWhite;
@@ -1092,7 +1091,7 @@ public class TutorialTrackGenerator {
 		Vector3 left = intersectionForward * radius;
 		
 		bool colorWhite = true;
-		if (firstTrackSegment._WallLeft._Type == 0 || firstTrackSegment._WallLeft._Type == 2)
+		if (firstTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || firstTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE)
 			colorWhite = false;
 		for (int i = 0; i < segmentCount; i++) {
 			if (i == 20) { //Switch chunks
@@ -1104,7 +1103,7 @@ public class TutorialTrackGenerator {
 			}
 			TrackSegment track = new TrackSegment();
 			lastSmooth = track.AITargetPercent = SmoothPercent * 0.15f + lastSmooth * SmoothPercent;
-			track.Type = 11;
+			track.Type = TrackSegment.TS_180_BOOST;
 			track.SegmentStart = (i == 0);
 			track.SegmentEnd = (i + 1 == segmentCount);
 			track.Difficulty = Difficulty;
@@ -1126,19 +1125,19 @@ public class TutorialTrackGenerator {
 				segmentInfo._PositionEnd = nextPoint * t + center + new Vector3(0, heightMul[10 - j] * Tween.sigmoidGaussian(nextPos, 0.4f), 0);
 				segmentInfo._NormalStart = Vector3.up;
 				segmentInfo._NormalEnd = Vector3.up;
-				segmentInfo._Type = 2;
+				segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 				if (j > TrackDefaultLanes / 2 && i % TrackDefaultLanes == TrackDefaultLanes / 2) {
-					segmentInfo._Type = 3;
+					segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_BOOST;
 				}
 				track.AddSegment(segmentInfo);
 			}
 			
 			if (colorWhite) {
-				track._WallLeft._Type = 0;
-				track._WallRight._Type = 0;
+				track._WallLeft._Type = Wall.WT_SOLID_RED;
+				track._WallRight._Type = Wall.WT_SOLID_RED;
 			} else {
-				track._WallLeft._Type = 1;
-				track._WallRight._Type = 1;
+				track._WallLeft._Type = Wall.WT_SOLID_WHITE;
+				track._WallRight._Type = Wall.WT_SOLID_WHITE;
 			}
 			
 			colorWhite = !colorWhite;
@@ -1171,7 +1170,7 @@ public class TutorialTrackGenerator {
 		ret.Previous = LastChunk;
 		LastChunk.Next = ret;
 		bool colorWhite = true;
-		if (firstTrackSegment._WallLeft._Type == 0 || firstTrackSegment._WallLeft._Type == 2)
+		if (firstTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || firstTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE)
 			colorWhite = false;
 		
 		Vector3 intersection = firstTrackSegment.GetBeziSurface(new Vector2(0f, 1f));
@@ -1191,7 +1190,7 @@ public class TutorialTrackGenerator {
 			TrackSegment track = new TrackSegment();
 			track.order = i + 1 + firstTrackSegment.order;
 			lastSmooth = track.AITargetPercent = SmoothPercent * 0.5f + lastSmooth * SmoothPercent;
-			track.Type = 6;
+			track.Type = TrackSegment.TS_SHORT_SAND_BOOST;
 			track.SegmentStart = (i == 0);
 			track.SegmentEnd = (i + 1 == segments);
 			track.Difficulty = Difficulty;
@@ -1207,15 +1206,15 @@ public class TutorialTrackGenerator {
 				segmentInfo._NormalStart = segmentInfo._NormalEnd = Vector3.up;
 				segmentInfo._FlipTextureY = false;
 				if (i == 1 || i == 2 || i == 6 || i == 7 || i == 8 || i == 12 || i == 13 || i == 14) {
-					segmentInfo._Type = 4;
+					segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_SAND;
 				} else if (i == 0) { //far right
 					int off = 0;
 					if (Difficulty == 0)
 						off = 1;
 					if (j > 2 && j < 6 + off)
-						segmentInfo._Type = 3;
+						segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_BOOST;
 					else
-						segmentInfo._Type = 2;
+						segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 				} else if (i == 5) {
 					int off = 5;
 					if (Difficulty == 0)
@@ -1223,9 +1222,9 @@ public class TutorialTrackGenerator {
 					// At D=0 the boost spans lanes 3..6, at D=1 lanes 5..7, at D=2 lanes 6..8.
 					// Harder pieces push the pad toward the edge.
 					if (j > off - (2-Difficulty) && j < 9 - (2-Difficulty))
-						segmentInfo._Type = 3;
+						segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_BOOST;
 					else
-						segmentInfo._Type = 2;
+						segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 				} else if (i == 11) {
 					int off = 1;
 					if (Difficulty == 0)
@@ -1236,22 +1235,22 @@ public class TutorialTrackGenerator {
 					// Segment 11's boost spans lanes 3..6 at D=0, 3..5 at D=1, and 3..5 at D=2
 					// (off2 is clamped to 1).
 					if (j > off + off2 && j < 5 + off2)
-						segmentInfo._Type = 3;
+						segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_BOOST;
 					else
-						segmentInfo._Type = 2;
+						segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 				} else {
-					segmentInfo._Type = 2;
+					segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 				}
 				
 				track.AddSegment(segmentInfo);
 			}
 			
 			if (colorWhite) {
-				track._WallLeft._Type = 0;
-				track._WallRight._Type = 0;
+				track._WallLeft._Type = Wall.WT_SOLID_RED;
+				track._WallRight._Type = Wall.WT_SOLID_RED;
 			} else {
-				track._WallLeft._Type = 1;
-				track._WallRight._Type = 1;
+				track._WallLeft._Type = Wall.WT_SOLID_WHITE;
+				track._WallRight._Type = Wall.WT_SOLID_WHITE;
 			}
 			
 			colorWhite = !colorWhite;
@@ -1285,7 +1284,7 @@ public class TutorialTrackGenerator {
 		ret.Previous = LastChunk;
 		LastChunk.Next = ret;
 		bool colorWhite = true;
-		if (firstTrackSegment._WallLeft._Type == 0 || firstTrackSegment._WallLeft._Type == 2)
+		if (firstTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || firstTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE)
 			colorWhite = false;
 		
 		Vector3 intersection = firstTrackSegment.GetBeziSurface(new Vector2(0f, 1f));
@@ -1307,7 +1306,7 @@ public class TutorialTrackGenerator {
 			TrackSegment track = new TrackSegment();
 			track.AITargetPercent = lastSmooth = SmoothPercent * 0.5f + lastSmooth * SmoothPercent;
 			track.order = i + 1 + firstTrackSegment.order;
-			track.Type = 7;
+			track.Type = TrackSegment.TS_SHORT_SAND_EDGE;
 			track.SegmentStart = (i == 0);
 			track.SegmentEnd = (i + 1 == segments);
 			track.Difficulty = Difficulty;
@@ -1328,35 +1327,35 @@ public class TutorialTrackGenerator {
 					// previous segment. It is flipped when the sand shrinks toward the next
 					// segment.
 					if (j + 1 == vertexInfo[i] && vertexInfo[i - 1] < vertexInfo[i])
-						segmentInfo._Type = 5;
+						segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_SAND_RIGHT;
 					else if (j + 1 == vertexInfo[i] && vertexInfo[i + 1] < vertexInfo[i]) {
-						segmentInfo._Type = 5;
+						segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_SAND_RIGHT;
 						segmentInfo._FlipTextureY = true;
 					}
 					else
-						segmentInfo._Type = 4;
+						segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_SAND;
 				} else if (j >= vertexInfo2[i]) {
 					if (j - 1 < vertexInfo2[i] && vertexInfo2[i - 1] > vertexInfo2[i])
-						segmentInfo._Type = 6;
+						segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_SAND_LEFT;
 					else if (j - 1 < vertexInfo2[i] && vertexInfo2[i + 1] > vertexInfo2[i]) {
-						segmentInfo._Type = 6;
+						segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_SAND_LEFT;
 						segmentInfo._FlipTextureY = true;
 					}
 					else
-						segmentInfo._Type = 4;
+						segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_SAND;
 					
 				} else
-					segmentInfo._Type = 2;
+					segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 				
 				track.AddSegment(segmentInfo);
 			}
 			
 			if (colorWhite) {
-				track._WallLeft._Type = 0;
-				track._WallRight._Type = 0;
+				track._WallLeft._Type = Wall.WT_SOLID_RED;
+				track._WallRight._Type = Wall.WT_SOLID_RED;
 			} else {
-				track._WallLeft._Type = 1;
-				track._WallRight._Type = 1;
+				track._WallLeft._Type = Wall.WT_SOLID_WHITE;
+				track._WallRight._Type = Wall.WT_SOLID_WHITE;
 			}
 			
 			colorWhite = !colorWhite;
@@ -1389,7 +1388,7 @@ public class TutorialTrackGenerator {
 		ret.Previous = LastChunk;
 		LastChunk.Next = ret;
 		bool colorWhite = true;
-		if (firstTrackSegment._WallLeft._Type == 0 || firstTrackSegment._WallLeft._Type == 2)
+		if (firstTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || firstTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE)
 			colorWhite = false;
 
 		Vector3 intersection = firstTrackSegment.GetBeziSurface(new Vector2(0f, 1f));
@@ -1424,7 +1423,7 @@ public class TutorialTrackGenerator {
 			TrackSegment track = new TrackSegment();
 			track.order = i + 1 + firstTrackSegment.order;
 			track.AITargetPercent = lastSmooth = SmoothPercent * 0.5f + lastSmooth * SmoothPercent;
-			track.Type = 5;
+			track.Type = TrackSegment.TS_SHORT_THIN;
 			track.NoOffset = true;
 			track.SegmentStart = (i == 0);
 			track.SegmentEnd = (i + 1 == segments);
@@ -1455,16 +1454,16 @@ public class TutorialTrackGenerator {
 				segmentInfo._PositionEnd = nextPoint2;
 				segmentInfo._NormalStart = segmentInfo._NormalEnd = Vector3.up;
 				segmentInfo._FlipTextureY = false;
-				segmentInfo._Type = 2;
+				segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 				track.AddSegment(segmentInfo);
 			}
 			
 			if (colorWhite) {
-				track._WallLeft._Type = 0;
-				track._WallRight._Type = 0;
+				track._WallLeft._Type = Wall.WT_SOLID_RED;
+				track._WallRight._Type = Wall.WT_SOLID_RED;
 			} else {
-				track._WallLeft._Type = 1;
-				track._WallRight._Type = 1;
+				track._WallLeft._Type = Wall.WT_SOLID_WHITE;
+				track._WallRight._Type = Wall.WT_SOLID_WHITE;
 			}
 			
 			colorWhite = !colorWhite;
@@ -1497,7 +1496,7 @@ public class TutorialTrackGenerator {
 		ret.Previous = LastChunk;
 		LastChunk.Next = ret;
 		bool colorWhite = true;
-		if (firstTrackSegment._WallLeft._Type == 0 || firstTrackSegment._WallLeft._Type == 2)
+		if (firstTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || firstTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE)
 			colorWhite = false;
 		
 		int segments = 30;
@@ -1547,16 +1546,16 @@ public class TutorialTrackGenerator {
 			// Fixed at 0.5 on every segment, which resets any smoothing carried in from the
 			// previous piece.
 			track.AITargetPercent = lastSmooth = 0.5f;
-			track.Type = 3;
+			track.Type = TrackSegment.TS_MID_SAND_JUMP;
 			track.SegmentStart = (i == 0);
 			track.SegmentEnd = (i + 1 == segments);
 			track.Difficulty = Difficulty;
 			if (colorWhite) {
-				track._WallLeft._Type = 0;
-				track._WallRight._Type = 0;
+				track._WallLeft._Type = Wall.WT_SOLID_RED;
+				track._WallRight._Type = Wall.WT_SOLID_RED;
 			} else {
-				track._WallLeft._Type = 1;
-				track._WallRight._Type = 1;
+				track._WallLeft._Type = Wall.WT_SOLID_WHITE;
+				track._WallRight._Type = Wall.WT_SOLID_WHITE;
 			}
 			track.order = firstTrackSegment.order + i + 1;
 			// The boost segment's end is left unsmoothed so the ramp lip keeps its edge.
@@ -1575,23 +1574,23 @@ public class TutorialTrackGenerator {
 					// Boost lanes on the ramp: 2..7 at D=0, narrowing by one lane per side with
 					// each difficulty step.
 					if (j > 1 + Difficulty && j < 8 - Difficulty)
-						segmentInfo._Type = 3;
+						segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_BOOST;
 					else
-						segmentInfo._Type = 2;
+						segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 				} else if (i >= 6 && i < 24) {
 					// Segments 6..23 use type 10, with 11 and 12 marking the first and last.
 					// Interior segments switch their walls to type 6.
-					segmentInfo._Type = 10;
+					segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_HOLE;
 					if (i == 6)
-						segmentInfo._Type = 11;
+						segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_HOLE_START;
 					else if (i == 23)
-						segmentInfo._Type = 12;
+						segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_HOLE_END;
 					else {
-						track._WallLeft._Type = 6;
-						track._WallRight._Type = 6;
+						track._WallLeft._Type = Wall.WT_NONE;
+						track._WallRight._Type = Wall.WT_NONE;
 					}
 				} else {
-					segmentInfo._Type = 2;
+					segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 				}
 				track.AddSegment(segmentInfo);
 			}
@@ -1626,7 +1625,7 @@ public class TutorialTrackGenerator {
 		ret.Previous = LastChunk;
 		LastChunk.Next = ret;
 		bool colorWhite = false;
-		if (firstTrackSegment._WallLeft._Type == 0 || firstTrackSegment._WallLeft._Type == 2)
+		if (firstTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || firstTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE)
 			colorWhite = true;
 		
 		int segments = 30;
@@ -1694,7 +1693,7 @@ public class TutorialTrackGenerator {
 			
 			TrackSegment track = new TrackSegment();
 			lastSmooth = track.AITargetPercent = SmoothPercent * 0.5f + lastSmooth * SmoothPercent;
-			track.Type = 12;
+			track.Type = TrackSegment.TS_MID_BLOCKS;
 			track.SegmentStart = (i == 0);
 			track.SegmentEnd = (i + 1 == segments);
 			track.Difficulty = Difficulty;
@@ -1710,18 +1709,18 @@ public class TutorialTrackGenerator {
 				v._PositionEnd = p2;
 				v._NormalStart = Vector3.up;
 				v._NormalEnd = Vector3.up;
-				v._Type = 2;
+				v._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 				if (track.order == -1)
-					v._Type = 1;
+					v._Type = TrackSegment.SegmentVertexInfo.TS_CHECKER;
 				track.AddSegment(v);
 			}
 			
 			if (colorWhite) {
-				track._WallLeft._Type = 0;
-				track._WallRight._Type = 0;
+				track._WallLeft._Type = Wall.WT_SOLID_RED;
+				track._WallRight._Type = Wall.WT_SOLID_RED;
 			} else {
-				track._WallLeft._Type = 1;
-				track._WallRight._Type = 1;
+				track._WallLeft._Type = Wall.WT_SOLID_WHITE;
+				track._WallRight._Type = Wall.WT_SOLID_WHITE;
 			}
 			
 			if (i == 0) {
@@ -1753,7 +1752,7 @@ public class TutorialTrackGenerator {
 		ret.Previous = LastChunk;
 		LastChunk.Next = ret;
 		bool colorWhite = true;
-		if (firstTrackSegment._WallLeft._Type == 0 || firstTrackSegment._WallLeft._Type == 2)
+		if (firstTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || firstTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE)
 			colorWhite = false;
 		
 		int segments = 30;
@@ -1816,7 +1815,7 @@ public class TutorialTrackGenerator {
 			
 			TrackSegment track = new TrackSegment();
 			lastSmooth = track.AITargetPercent = SmoothPercent * 0.5f + lastSmooth * SmoothPercent;
-			track.Type = 4;
+			track.Type = TrackSegment.TS_MID_THREE_HILLS;
 			track.SegmentStart = (i == 0);
 			track.SegmentEnd = (i + 1 == segments);
 			track.Difficulty = Difficulty;
@@ -1845,35 +1844,35 @@ public class TutorialTrackGenerator {
 						if (currentPos + (1f/(float)segments) >= 0.75f) {
 							if (j == 0) {
 								segmentInfo._FlipTextureY = true;
-								segmentInfo._Type = 5;
+								segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_SAND_RIGHT;
 							} else {
 								segmentInfo._FlipTextureY = true;
-								segmentInfo._Type = 6;
+								segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_SAND_LEFT;
 							}
 						} else if (currentPos - (1f/(float)segments) <= 0.25f) {
 							if (j == 0)
-								segmentInfo._Type = 5;
+								segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_SAND_RIGHT;
 							else
-								segmentInfo._Type = 6;
+								segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_SAND_LEFT;
 						} else {
-							segmentInfo._Type = 4;
+							segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_SAND;
 						}
 						
 					} else {
-						segmentInfo._Type = 2;
+						segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 					}
 				} else {
-					segmentInfo._Type = 2;
+					segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 				}
 				track.AddSegment(segmentInfo);
 			}
 			
 			if (colorWhite) {
-				track._WallLeft._Type = 0;
-				track._WallRight._Type = 0;
+				track._WallLeft._Type = Wall.WT_SOLID_RED;
+				track._WallRight._Type = Wall.WT_SOLID_RED;
 			} else {
-				track._WallLeft._Type = 1;
-				track._WallRight._Type = 1;
+				track._WallLeft._Type = Wall.WT_SOLID_WHITE;
+				track._WallRight._Type = Wall.WT_SOLID_WHITE;
 			}
 			colorWhite = !colorWhite;
 			
@@ -1904,7 +1903,7 @@ public class TutorialTrackGenerator {
 		ret.Previous = LastChunk;
 		LastChunk.Next = ret;
 		bool colorWhite = true;
-		if (firstTrackSegment._WallLeft._Type == 0 || firstTrackSegment._WallLeft._Type == 2)
+		if (firstTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || firstTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE)
 			colorWhite = false;
 		
 		int segments = 45;
@@ -1953,7 +1952,7 @@ public class TutorialTrackGenerator {
 			TrackSegment track = new TrackSegment();
 			track.order = i + 1 + firstTrackSegment.order;
 			lastSmooth = track.AITargetPercent = SmoothPercent * 0.5f + lastSmooth * SmoothPercent;
-			track.Type = 2;
+			track.Type = TrackSegment.TS_LONG_HILLS;
 			track.SegmentStart = (i == 0);
 			track.SegmentEnd = (i + 1 == segments);
 			track.Difficulty = Difficulty;
@@ -1972,16 +1971,16 @@ public class TutorialTrackGenerator {
 				segmentInfo._PositionStart = Vector3.Lerp(p1, up1, offset);
 				segmentInfo._PositionEnd = Vector3.Lerp(p2, up2, offset);
 				segmentInfo._NormalEnd = segmentInfo._NormalStart = Vector3.up;
-				segmentInfo._Type = 2;
+				segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 				track.AddSegment(segmentInfo);
 			}
 			
 			if (colorWhite) {
-				track._WallLeft._Type = 0;
-				track._WallRight._Type = 0;
+				track._WallLeft._Type = Wall.WT_SOLID_RED;
+				track._WallRight._Type = Wall.WT_SOLID_RED;
 			} else {
-				track._WallLeft._Type = 1;
-				track._WallRight._Type = 1;
+				track._WallLeft._Type = Wall.WT_SOLID_WHITE;
+				track._WallRight._Type = Wall.WT_SOLID_WHITE;
 			}
 
 			colorWhite = !colorWhite;
@@ -2014,7 +2013,7 @@ public class TutorialTrackGenerator {
 		ret.Previous = LastChunk;
 		LastChunk.Next = ret;
 		bool colorWhite = true;
-		if (firstTrackSegment._WallLeft._Type == 0 || firstTrackSegment._WallLeft._Type == 2)
+		if (firstTrackSegment._WallLeft._Type == Wall.WT_SOLID_RED || firstTrackSegment._WallLeft._Type == Wall.WT_BUMPER_BLUE)
 			colorWhite = false;
 		
 		int segments = 45;
@@ -2068,7 +2067,7 @@ public class TutorialTrackGenerator {
 			track.NoOffset = (Difficulty == 2);
 			// Moves the AI target against the sway, 0.5 plus or minus 0.25 at full blend.
 			lastSmooth = track.AITargetPercent = 0.5f - currentVal * 1f/4f * nextMul * currentMul;
-			track.Type = 1;
+			track.Type = TrackSegment.TS_LONG_WAVY_TUBE;
 			track.SegmentStart = (i == 0);
 			track.SegmentEnd = (i + 1 == segments);
 			track.Difficulty = Difficulty;
@@ -2103,14 +2102,14 @@ public class TutorialTrackGenerator {
 				// segments.
 				if (j == 0 || j == 9) {
 					if (i != 0 && i != segments - 1) {
-						segmentInfo._Type = 9;
+						segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_OPEN_EDGE;
 					} else
-						segmentInfo._Type = 2;
+						segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 				} else if (Difficulty == 2 && i % TrackDefaultLanes == 7 && j == 5) {
-					segmentInfo._Type = 3;
+					segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_BOOST;
 				}
 				else
-					segmentInfo._Type = 2;
+					segmentInfo._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 				track.AddSegment(segmentInfo);
 			}
 			
@@ -2118,13 +2117,13 @@ public class TutorialTrackGenerator {
 			// the tube types.
 			if (i == 0 || i == segments - 1) {
 				if (colorWhite) {
-					track._WallRight._Type = track._WallLeft._Type = 0;
+					track._WallRight._Type = track._WallLeft._Type = Wall.WT_SOLID_RED;
 				} else {
-					track._WallRight._Type = track._WallLeft._Type = 1;
+					track._WallRight._Type = track._WallLeft._Type = Wall.WT_SOLID_WHITE;
 				}
 			} else {
-				track._WallRight._Type = 5;
-				track._WallLeft._Type = 4;
+				track._WallRight._Type = Wall.WT_OPEN_RIGHT;
+				track._WallLeft._Type = Wall.WT_OPEN_LEFT;
 			}
 			colorWhite = !colorWhite;
 			
