@@ -152,7 +152,7 @@ public class MainScript : Photon.MonoBehaviour
         get
         {
             if (player != null)
-                return Mathf.Round(player.GetComponent<Racer>().ItemPower * TunnelHeight) / TunnelHeight;
+                return Mathf.Round(player.GetComponent<Racer>().ItemPower * 10f) / 10f;
             return 0f;
         }
     }
@@ -575,7 +575,7 @@ public class MainScript : Photon.MonoBehaviour
         // The start sequence runs once no menu is showing: StartMenu, then CountdownMenu, then
         // GoMenu, each handing over when it is fully shown. The race clock starts only after
         // GoMenu.
-        if (Net.Instance.NetState == Net._STATE_SELECT && Net.Instance.NetCountdown <= 0)
+        if (Net.Instance.NetState == NetStateEnum.SELECT_COURSE && Net.Instance.NetCountdown <= 0)
         {
             if (MenuManager.Instance.MenuPercent(-1) == 0)
             {
@@ -987,14 +987,14 @@ public class MainScript : Photon.MonoBehaviour
             // lower of the two endpoint heights. With begin.y 2 and end.y 1, a wall 0.5 high
             // counts, since 0.5 + 1.25 is above 1.
             if (!wallL.IsOpen() &&
-                (wallL.InfiniteHeight || wallL.BeginHeight + 1.25f > height || wallL.EndHeight + 1.25f > height))
+                (wallL.InfiniteHeight || wallL.BeginHeight + Walls.wallSize > height || wallL.EndHeight + Walls.wallSize > height))
             {
                 // Tests a copy of the wall shifted 1.25 units along its Right direction and
                 // reversed end to end, so the racer is stopped 1.25 units before the wall itself.
                 // Walls are changed in place here, so this only reaches the stored wall if Wall is
                 // a value type.
-                wallL.Begin -= wallL.BeginRight.ToVector2().normalized * 1.25f;
-                wallL.End -= wallL.EndRight.ToVector2().normalized * 1.25f;
+                wallL.Begin -= wallL.BeginRight.ToVector2().normalized * Walls.wallSize;
+                wallL.End -= wallL.EndRight.ToVector2().normalized * Walls.wallSize;
                 Vector2 temp = wallL.Begin;
                 wallL.Begin = wallL.End;
                 wallL.End = temp;
@@ -1013,10 +1013,10 @@ public class MainScript : Photon.MonoBehaviour
 
             wallR = segment._WallRight;
             if (!wallR.IsOpen() &&
-                (wallR.InfiniteHeight || wallR.BeginHeight + 1.25f > height || wallR.EndHeight + 1.25f > height))
+                (wallR.InfiniteHeight || wallR.BeginHeight + Walls.wallSize > height || wallR.EndHeight + Walls.wallSize > height))
             {
-                wallR.Begin -= wallR.BeginRight.ToVector2().normalized * 1.25f;
-                wallR.End -= wallR.EndRight.ToVector2().normalized * 1.25f;
+                wallR.Begin -= wallR.BeginRight.ToVector2().normalized * Walls.wallSize;
+                wallR.End -= wallR.EndRight.ToVector2().normalized * Walls.wallSize;
                 Vector2 temp = wallR.Begin;
                 wallR.Begin = wallR.End;
                 wallR.End = temp;
@@ -1033,7 +1033,7 @@ public class MainScript : Photon.MonoBehaviour
             // and the real wall.
             wallL = segment._WallLeft;
             if (!wallL.IsOpen() &&
-                (wallL.InfiniteHeight || wallL.BeginHeight + 1.25f > height || wallL.EndHeight + 1.25f > height))
+                (wallL.InfiniteHeight || wallL.BeginHeight + Walls.wallSize > height || wallL.EndHeight + Walls.wallSize > height))
             {
                 if (BRIVETOMath.SegmentsIntersect(begin.ToVector2(), end.ToVector2(), wallL.Begin, wallL.End) && wallL.Height(end.ToVector2()) < 0)
                 {
@@ -1046,7 +1046,7 @@ public class MainScript : Photon.MonoBehaviour
 
             wallR = segment._WallRight;
             if (!wallR.IsOpen() &&
-                (wallR.InfiniteHeight || wallR.BeginHeight + 1.25f > height || wallR.EndHeight + 1.25f > height))
+                (wallR.InfiniteHeight || wallR.BeginHeight + Walls.wallSize > height || wallR.EndHeight + Walls.wallSize > height))
             {
                 if (BRIVETOMath.SegmentsIntersect(begin.ToVector2(), end.ToVector2(), wallR.Begin, wallR.End) && wallR.Height(end.ToVector2()) < 0)
                 {

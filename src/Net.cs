@@ -31,8 +31,6 @@ public class Net : Photon.MonoBehaviour
     }
     #endregion
 
-    public const NetStateEnum _STATE_SELECT = NetStateEnum.SELECT_COURSE;
-
     private const double LEADERBOARD_COUNTDOWN = 10;
     private const int NumTracks = 4;
 

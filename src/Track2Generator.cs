@@ -62,7 +62,7 @@ public class Track2Generator {
 
 		// Night lighting. This sets the sun angle, a warm colour, night water, headlights and the
 		// track skybox.
-		MainScript.Instance.SunLight.transform.rotation = Quaternion.Euler(new Vector3(TrackBend, 254f, 290f));
+		MainScript.Instance.SunLight.transform.rotation = Quaternion.Euler(new Vector3(20f, 254f, 290f));
 		MainScript.Instance.SunLight.GetComponent<Light>().color = new Color32(255, 254, 152, 255);
 		MainScript.Instance.NightWater.SetActive(true);
 		MainScript.Instance.DayWater.SetActive(false);

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class TrackChunk : global::System.IComparable<TrackChunk> {
+public class TrackChunk : System.IComparable<TrackChunk> {
 
     // Stores which tiles are walls
     private List<GameObject> _Blocks = new List<GameObject>();
@@ -335,22 +335,22 @@ public class TrackChunk : global::System.IComparable<TrackChunk> {
         // of looping forever and falls back to the first segment.
         var saftey = trackSegments.Count + 1;
 
-        // Contains results 5, 0 and 1 end the search; 3 steps back one segment and 2 steps forward
+        // Inside, left and right end the search; start steps back one segment and end steps forward
         // one. Other values match none of the branches and only use up the safety count.
-        while (result != 5 &&
-            result != 0 &&
-            result != 1)
+        while (result != TrackSegment.TSC_INSIDE &&
+            result != TrackSegment.TSC_LEFT &&
+            result != TrackSegment.TSC_RIGHT)
         {
             if (saftey < 0)
             {
                 Debug.LogError("GetSegment Saftey");
                 return trackSegments[0];
             }
-            if (result == 3) {
+            if (result == TrackSegment.TSC_START) {
                 current--;
             }
 
-            if (result == 2) {
+            if (result == TrackSegment.TSC_END) {
                 current++;
             }
 

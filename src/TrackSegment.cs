@@ -251,9 +251,9 @@ public struct TrackSegment : System.IComparable<TrackSegment>{
 
         if (LeftCap) {
             var seg = _Segments[0];
-            // A cap adds an extra row 0.5 units outward, from 0.4*1.25, beside the edge row.
-            seg._PositionStart += (_StartLeft00 - _StartRight10).ToVector3().normalized * 0.4f * 1.25f;
-            seg._PositionEnd += (_EndLeft01 - _EndRight11).ToVector3().normalized * 0.4f * 1.25f;
+            // A cap adds an extra row one open rail radius (0.5 units) outward, beside the edge row.
+            seg._PositionStart += (_StartLeft00 - _StartRight10).ToVector3().normalized * Walls.openWallMod * Walls.wallSize;
+            seg._PositionEnd += (_EndLeft01 - _EndRight11).ToVector3().normalized * Walls.openWallMod * Walls.wallSize;
             AddStartSegment(seg);
         }
 
@@ -267,8 +267,8 @@ public struct TrackSegment : System.IComparable<TrackSegment>{
 
         if (RightCap) {
             var seg = _Segments[size];
-            seg._PositionStart -= (_StartLeft00 - _StartRight10).ToVector3().normalized * 0.4f * 1.25f;
-            seg._PositionEnd -= (_EndLeft01 - _EndRight11).ToVector3().normalized * 0.4f * 1.25f;
+            seg._PositionStart -= (_StartLeft00 - _StartRight10).ToVector3().normalized * Walls.openWallMod * Walls.wallSize;
+            seg._PositionEnd -= (_EndLeft01 - _EndRight11).ToVector3().normalized * Walls.openWallMod * Walls.wallSize;
             AddSegment(seg);
         }
 	}

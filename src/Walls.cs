@@ -188,16 +188,16 @@ public class Walls : MonoBehaviour {
     /// <summary>
     /// Builds tunnel roofs as half-rings spanning from the left wall to the right wall. It adds an
     /// inner arch at the wall faces, an outer arch shifted by wallSize, and optional end arches
-    /// when left has caps. All of them sit at height + wallSize + 10.
+    /// when left has caps. All of them sit at height + wallSize + MainScript.TunnelHeight.
     /// </summary>
     void AddTunnelGeometry(Wall left, Wall right, ref List<Vector3> verts, ref List<Color> colors, ref List<int> indexes)
     {
         int beginIndex = verts.Count;
 
-        Vector3 begLeft = BRIVETOMath.ToVector3(left.Begin) + new Vector3(0, left.BeginHeight + wallSize + 10);
-        Vector3 endLeft = BRIVETOMath.ToVector3(left.End) + new Vector3(0, left.EndHeight + wallSize + 10);
-        Vector3 endRight = BRIVETOMath.ToVector3(right.End) + new Vector3(0, right.EndHeight + wallSize + 10);
-        Vector3 begRight = BRIVETOMath.ToVector3(right.Begin) + new Vector3(0, right.BeginHeight + wallSize + 10);
+        Vector3 begLeft = BRIVETOMath.ToVector3(left.Begin) + new Vector3(0, left.BeginHeight + wallSize + MainScript.TunnelHeight);
+        Vector3 endLeft = BRIVETOMath.ToVector3(left.End) + new Vector3(0, left.EndHeight + wallSize + MainScript.TunnelHeight);
+        Vector3 endRight = BRIVETOMath.ToVector3(right.End) + new Vector3(0, right.EndHeight + wallSize + MainScript.TunnelHeight);
+        Vector3 begRight = BRIVETOMath.ToVector3(right.Begin) + new Vector3(0, right.BeginHeight + wallSize + MainScript.TunnelHeight);
 
 
         // The centre is the midpoint of the diagonal from left Begin to right End, and offset is
@@ -249,10 +249,10 @@ public class Walls : MonoBehaviour {
             indexes.Add(beginIndex + 1 + i * 2);
             indexes.Add(beginIndex + 3 + i * 2);
         }
-        begLeft = left.BeginRight * wallSize * -1 + BRIVETOMath.ToVector3(left.Begin) + new Vector3(0, left.BeginHeight + wallSize + 10);
-        endLeft = left.EndRight * wallSize * -1 + BRIVETOMath.ToVector3(left.End) + new Vector3(0, left.EndHeight + wallSize + 10);
-        endRight = right.EndRight * wallSize * -1 + BRIVETOMath.ToVector3(right.End) + new Vector3(0, right.EndHeight + wallSize + 10);
-        begRight = right.BeginRight * wallSize * -1 + BRIVETOMath.ToVector3(right.Begin) + new Vector3(0, right.BeginHeight + wallSize + 10);
+        begLeft = left.BeginRight * wallSize * -1 + BRIVETOMath.ToVector3(left.Begin) + new Vector3(0, left.BeginHeight + wallSize + MainScript.TunnelHeight);
+        endLeft = left.EndRight * wallSize * -1 + BRIVETOMath.ToVector3(left.End) + new Vector3(0, left.EndHeight + wallSize + MainScript.TunnelHeight);
+        endRight = right.EndRight * wallSize * -1 + BRIVETOMath.ToVector3(right.End) + new Vector3(0, right.EndHeight + wallSize + MainScript.TunnelHeight);
+        begRight = right.BeginRight * wallSize * -1 + BRIVETOMath.ToVector3(right.Begin) + new Vector3(0, right.BeginHeight + wallSize + MainScript.TunnelHeight);
 
         center = (begLeft + endRight) / 2;
 
@@ -303,10 +303,10 @@ public class Walls : MonoBehaviour {
         // and outer offsets.
         if (left.EndCap)
         {
-            begLeft = BRIVETOMath.ToVector3(left.End) + new Vector3(0, left.EndHeight + wallSize + 10);
-            endLeft = left.EndRight * wallSize * -1 + BRIVETOMath.ToVector3(left.End) + new Vector3(0, left.EndHeight + wallSize + 10);
-            endRight = BRIVETOMath.ToVector3(right.Begin) + new Vector3(0, right.BeginHeight + wallSize + 10);
-            begRight = right.BeginRight * wallSize * -1 + BRIVETOMath.ToVector3(right.Begin) + new Vector3(0, right.BeginHeight + wallSize + 10);
+            begLeft = BRIVETOMath.ToVector3(left.End) + new Vector3(0, left.EndHeight + wallSize + MainScript.TunnelHeight);
+            endLeft = left.EndRight * wallSize * -1 + BRIVETOMath.ToVector3(left.End) + new Vector3(0, left.EndHeight + wallSize + MainScript.TunnelHeight);
+            endRight = BRIVETOMath.ToVector3(right.Begin) + new Vector3(0, right.BeginHeight + wallSize + MainScript.TunnelHeight);
+            begRight = right.BeginRight * wallSize * -1 + BRIVETOMath.ToVector3(right.Begin) + new Vector3(0, right.BeginHeight + wallSize + MainScript.TunnelHeight);
 
             center = (begLeft + endRight) / 2;
 
@@ -354,10 +354,10 @@ public class Walls : MonoBehaviour {
         // way.
         if (left.StartCap)
         {
-            begLeft = BRIVETOMath.ToVector3(left.Begin) + new Vector3(0, left.BeginHeight + wallSize + 10);
-            endLeft = left.BeginRight * wallSize * -1 + BRIVETOMath.ToVector3(left.Begin) + new Vector3(0, left.BeginHeight + wallSize + 10);
-            endRight = BRIVETOMath.ToVector3(right.End) + new Vector3(0, right.EndHeight + wallSize + 10);
-            begRight = right.EndRight * wallSize * -1 + BRIVETOMath.ToVector3(right.End) + new Vector3(0, right.EndHeight + wallSize + 10);
+            begLeft = BRIVETOMath.ToVector3(left.Begin) + new Vector3(0, left.BeginHeight + wallSize + MainScript.TunnelHeight);
+            endLeft = left.BeginRight * wallSize * -1 + BRIVETOMath.ToVector3(left.Begin) + new Vector3(0, left.BeginHeight + wallSize + MainScript.TunnelHeight);
+            endRight = BRIVETOMath.ToVector3(right.End) + new Vector3(0, right.EndHeight + wallSize + MainScript.TunnelHeight);
+            begRight = right.EndRight * wallSize * -1 + BRIVETOMath.ToVector3(right.End) + new Vector3(0, right.EndHeight + wallSize + MainScript.TunnelHeight);
 
             center = (begLeft + endRight) / 2;
 
@@ -486,8 +486,8 @@ public class Walls : MonoBehaviour {
         // and the height includes the +10 tunnel clearance.
         if (wall._Type == Wall.WT_TUNNEL_GREEN || wall._Type == Wall.WT_TUNNEL_GREY)
         {
-            Vector3 begheight = new Vector3(0, wall.BeginHeight + wallSize + 10, 0);
-            Vector3 endheight = new Vector3(0, wall.EndHeight + wallSize + 10, 0);
+            Vector3 begheight = new Vector3(0, wall.BeginHeight + wallSize + MainScript.TunnelHeight, 0);
+            Vector3 endheight = new Vector3(0, wall.EndHeight + wallSize + MainScript.TunnelHeight, 0);
             // Unlike solid walls, Right is not flattened here, so banking tilts the thickness
             // offset.
             Vector3 begRight = wall.BeginRight;
