@@ -1579,13 +1579,13 @@ public class Track1Generator
             Vector3 EndD = Point + back * (perc2 * (float)ChunkCount * 4.5f);
 
             //accumulate and deploy next chunk
-            TrackSegment WaterChunk = new TrackSegment();
-            WaterChunk.order = i + 1 + LS.order;
-            LastPercent = WaterChunk.AITargetPercent = (0.25f + LastPercent * .5f);
-            WaterChunk.Type = TrackSegment.TS_SHORT_SAND_BOOST;
-            WaterChunk.SegmentStart = i == 0;
-            WaterChunk.SegmentEnd = (i + 1) == ChunkCount;
-            WaterChunk.Difficulty = Difficulty;
+            TrackSegment segment = new TrackSegment();
+            segment.order = i + 1 + LS.order;
+            LastPercent = segment.AITargetPercent = (0.25f + LastPercent * .5f);
+            segment.Type = TrackSegment.TS_SHORT_SAND_BOOST;
+            segment.SegmentStart = i == 0;
+            segment.SegmentEnd = (i + 1) == ChunkCount;
+            segment.Difficulty = Difficulty;
 
             TrackSegment.SegmentVertexInfo info = new TrackSegment.SegmentVertexInfo();
             //now for each segment brush out 11 vertices of its surface
@@ -1674,19 +1674,19 @@ public class Track1Generator
                 }
 
 
-                WaterChunk.AddSegment(info);
+                segment.AddSegment(info);
             }
 
             ////also put on walls.
             if (altCheckers == true)
             {
-                WaterChunk._WallLeft._Type = Wall.WT_SOLID_RED;
-                WaterChunk._WallRight._Type = Wall.WT_SOLID_RED;
+                segment._WallLeft._Type = Wall.WT_SOLID_RED;
+                segment._WallRight._Type = Wall.WT_SOLID_RED;
             }
             else
             {
-                WaterChunk._WallLeft._Type = Wall.WT_SOLID_WHITE;
-                WaterChunk._WallRight._Type = Wall.WT_SOLID_WHITE;
+                segment._WallLeft._Type = Wall.WT_SOLID_WHITE;
+                segment._WallRight._Type = Wall.WT_SOLID_WHITE;
             }
             altCheckers = !altCheckers;
 
@@ -1694,18 +1694,18 @@ public class Track1Generator
             if (i == 0)
             {
                 //first one has start cap
-                WaterChunk._WallLeft.StartCap = true;
-                WaterChunk._WallRight.EndCap = true;
+                segment._WallLeft.StartCap = true;
+                segment._WallRight.EndCap = true;
             }
 
             if (i == ChunkCount - 1)
             {
                 //last one has end cap
-                WaterChunk._WallLeft.EndCap = true;
-                WaterChunk._WallRight.StartCap = true;
+                segment._WallLeft.EndCap = true;
+                segment._WallRight.StartCap = true;
             }
 
-            returnChunk.AddTrackSegment(WaterChunk);
+            returnChunk.AddTrackSegment(segment);
         }
 
         MainScript.AddChunk(returnChunk);
@@ -1761,13 +1761,13 @@ public class Track1Generator
             Vector3 EndD = Point + back * (perc2 * (float)ChunkCount * 4.5f);
 
             //accumulate and deploy next chunk
-            TrackSegment WaterChunk = new TrackSegment();
-            WaterChunk.order = i+1 + LS.order;
-            LastPercent = WaterChunk.AITargetPercent = (0.25f + LastPercent * .5f);
-            WaterChunk.Type = TrackSegment.TS_SHORT_SAND_EDGE;
-            WaterChunk.SegmentStart = i == 0;
-            WaterChunk.SegmentEnd = (i + 1) == ChunkCount;
-            WaterChunk.Difficulty = Difficulty;
+            TrackSegment segment = new TrackSegment();
+            segment.order = i+1 + LS.order;
+            LastPercent = segment.AITargetPercent = (0.25f + LastPercent * .5f);
+            segment.Type = TrackSegment.TS_SHORT_SAND_EDGE;
+            segment.SegmentStart = i == 0;
+            segment.SegmentEnd = (i + 1) == ChunkCount;
+            segment.Difficulty = Difficulty;
 
             TrackSegment.SegmentVertexInfo info = new TrackSegment.SegmentVertexInfo();
             //now for each segment brush out 11 vertices of its surface
@@ -1823,19 +1823,19 @@ public class Track1Generator
                     info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                 }
 
-                WaterChunk.AddSegment(info);
+                segment.AddSegment(info);
             }
 
             ////also put on walls.
             if (altCheckers == true)
             {
-                WaterChunk._WallLeft._Type = Wall.WT_SOLID_RED;
-                WaterChunk._WallRight._Type = Wall.WT_SOLID_RED;
+                segment._WallLeft._Type = Wall.WT_SOLID_RED;
+                segment._WallRight._Type = Wall.WT_SOLID_RED;
             }
             else
             {
-                WaterChunk._WallLeft._Type = Wall.WT_SOLID_WHITE;
-                WaterChunk._WallRight._Type = Wall.WT_SOLID_WHITE;
+                segment._WallLeft._Type = Wall.WT_SOLID_WHITE;
+                segment._WallRight._Type = Wall.WT_SOLID_WHITE;
             }
             altCheckers = !altCheckers;
 
@@ -1843,18 +1843,18 @@ public class Track1Generator
             if (i == 0)
             {
                 //first one has start cap
-                WaterChunk._WallLeft.StartCap = true;
-                WaterChunk._WallRight.EndCap = true;
+                segment._WallLeft.StartCap = true;
+                segment._WallRight.EndCap = true;
             }
 
             if (i == ChunkCount - 1)
             {
                 //last one has end cap
-                WaterChunk._WallLeft.EndCap = true;
-                WaterChunk._WallRight.StartCap = true;
+                segment._WallLeft.EndCap = true;
+                segment._WallRight.StartCap = true;
             }
 
-            returnChunk.AddTrackSegment(WaterChunk);
+            returnChunk.AddTrackSegment(segment);
         }
 
         MainScript.AddChunk(returnChunk);
@@ -1923,14 +1923,14 @@ public class Track1Generator
             Vector3 EndD = Point + back * (perc2 * (float)ChunkCount * 4.5f);
 
             //accumulate and deploy next chunk
-            TrackSegment WaterChunk = new TrackSegment();
-            WaterChunk.order = i+1 + LS.order;
-            LastPercent = WaterChunk.AITargetPercent = (0.25f + LastPercent * .5f);
-            WaterChunk.NoOffset = true;
-            WaterChunk.Type = TrackSegment.TS_SHORT_THIN;
-            WaterChunk.SegmentStart = i == 0;
-            WaterChunk.SegmentEnd = (i + 1) == ChunkCount;
-            WaterChunk.Difficulty = Difficulty;
+            TrackSegment segment = new TrackSegment();
+            segment.order = i+1 + LS.order;
+            LastPercent = segment.AITargetPercent = (0.25f + LastPercent * .5f);
+            segment.NoOffset = true;
+            segment.Type = TrackSegment.TS_SHORT_THIN;
+            segment.SegmentStart = i == 0;
+            segment.SegmentEnd = (i + 1) == ChunkCount;
+            segment.Difficulty = Difficulty;
 
             float[] pattern = new float[] { 1, .5f, .25f, .125f, 0, 0, 0, .125f, .25f, .5f, 1 };
 
@@ -1961,19 +1961,19 @@ public class Track1Generator
 
                 info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
 
-                WaterChunk.AddSegment(info);
+                segment.AddSegment(info);
             }
 
             ////also put on walls.
             if (altCheckers == true)
             {
-                WaterChunk._WallLeft._Type = Wall.WT_SOLID_RED;
-                WaterChunk._WallRight._Type = Wall.WT_SOLID_RED;
+                segment._WallLeft._Type = Wall.WT_SOLID_RED;
+                segment._WallRight._Type = Wall.WT_SOLID_RED;
             }
             else
             {
-                WaterChunk._WallLeft._Type = Wall.WT_SOLID_WHITE;
-                WaterChunk._WallRight._Type = Wall.WT_SOLID_WHITE;
+                segment._WallLeft._Type = Wall.WT_SOLID_WHITE;
+                segment._WallRight._Type = Wall.WT_SOLID_WHITE;
             }
             altCheckers = !altCheckers;
 
@@ -1981,18 +1981,18 @@ public class Track1Generator
             if (i == 0)
             {
                 //first one has start cap
-                WaterChunk._WallLeft.StartCap = true;
-                WaterChunk._WallRight.EndCap = true;
+                segment._WallLeft.StartCap = true;
+                segment._WallRight.EndCap = true;
             }
 
             if (i == ChunkCount - 1)
             {
                 //last one has end cap
-                WaterChunk._WallLeft.EndCap = true;
-                WaterChunk._WallRight.StartCap = true;
+                segment._WallLeft.EndCap = true;
+                segment._WallRight.StartCap = true;
             }
 
-            returnChunk.AddTrackSegment(WaterChunk);
+            returnChunk.AddTrackSegment(segment);
         }
 
         MainScript.AddChunk(returnChunk);
@@ -2300,13 +2300,13 @@ public class Track1Generator
             Vector3 StartD = Point + back * (perc1 * (float)ChunkCount * 4.5f) + forward * LaneSize / 2;
             Vector3 EndD = Point + back * (perc2 * (float)ChunkCount * 4.5f) + forward * LaneSize / 2;
             //accumulate and deploy next chunk
-            TrackSegment WaterChunk = new TrackSegment();
-            LastPercent = WaterChunk.AITargetPercent = 0.25f + LastPercent * .5f;
-            WaterChunk.Type = TrackSegment.TS_MID_BLOCKS;
-            WaterChunk.SegmentStart = i == 0;
-            WaterChunk.SegmentEnd = (i + 1) == ChunkCount;
-            WaterChunk.Difficulty = Difficulty;
-            WaterChunk.order = LS.order + i + 1;
+            TrackSegment segment = new TrackSegment();
+            LastPercent = segment.AITargetPercent = 0.25f + LastPercent * .5f;
+            segment.Type = TrackSegment.TS_MID_BLOCKS;
+            segment.SegmentStart = i == 0;
+            segment.SegmentEnd = (i + 1) == ChunkCount;
+            segment.Difficulty = Difficulty;
+            segment.order = LS.order + i + 1;
             TrackSegment.SegmentVertexInfo info = new TrackSegment.SegmentVertexInfo();
             //now for each segment brush out 11 vertices of its surface
             for (int j = 0; j < (TrackDefaultLanes+1); j++)
@@ -2324,42 +2324,42 @@ public class Track1Generator
                 info._NormalEnd = Vector3.up;
 
                 info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
-                if (WaterChunk.order == -1)
+                if (segment.order == -1)
                 {
                     info._Type = TrackSegment.SegmentVertexInfo.TS_CHECKER;
                 }
 
-                WaterChunk.AddSegment(info);
+                segment.AddSegment(info);
             }
 
             ////also put on walls.
             if (altCheckers == true)
             {
-                WaterChunk._WallLeft._Type = Wall.WT_SOLID_RED;
-                WaterChunk._WallRight._Type = Wall.WT_SOLID_RED;
+                segment._WallLeft._Type = Wall.WT_SOLID_RED;
+                segment._WallRight._Type = Wall.WT_SOLID_RED;
             }
             else
             {
-                WaterChunk._WallLeft._Type = Wall.WT_SOLID_WHITE;
-                WaterChunk._WallRight._Type = Wall.WT_SOLID_WHITE;
+                segment._WallLeft._Type = Wall.WT_SOLID_WHITE;
+                segment._WallRight._Type = Wall.WT_SOLID_WHITE;
             }
 
             //end caps if needed
             if (i == 0)
             {
                 //first one has start cap
-                WaterChunk._WallLeft.StartCap = true;
-                WaterChunk._WallRight.EndCap = true;
+                segment._WallLeft.StartCap = true;
+                segment._WallRight.EndCap = true;
             }
 
             if (i == ChunkCount - 1)
             {
                 //last one has end cap
-                WaterChunk._WallLeft.EndCap = true;
-                WaterChunk._WallRight.StartCap = true;
+                segment._WallLeft.EndCap = true;
+                segment._WallRight.StartCap = true;
             }
 
-            returnChunk.AddTrackSegment(WaterChunk);
+            returnChunk.AddTrackSegment(segment);
         }
 
         MainScript.AddChunk(returnChunk);
@@ -2470,13 +2470,13 @@ public class Track1Generator
             Vector3 StartD = Point + back * (perc1 * (float)ChunkCount * 4.5f);
             Vector3 EndD = Point + back * (perc2 * (float)ChunkCount * 4.5f);
             //accumulate and deploy next chunk
-            TrackSegment WaterChunk = new TrackSegment();
-            LastPercent = WaterChunk.AITargetPercent = 0.25f + LastPercent * .5f;
-            WaterChunk.Type = TrackSegment.TS_MID_THREE_HILLS;
-            WaterChunk.SegmentStart = i == 0;
-            WaterChunk.SegmentEnd = (i + 1) == ChunkCount;
-            WaterChunk.Difficulty = Difficulty;
-            WaterChunk.order = LS.order + i + 1;
+            TrackSegment segment = new TrackSegment();
+            LastPercent = segment.AITargetPercent = 0.25f + LastPercent * .5f;
+            segment.Type = TrackSegment.TS_MID_THREE_HILLS;
+            segment.SegmentStart = i == 0;
+            segment.SegmentEnd = (i + 1) == ChunkCount;
+            segment.Difficulty = Difficulty;
+            segment.order = LS.order + i + 1;
 
             Vector3 offset1V = Vector3.up * offset1;
             Vector3 offset2V = Vector3.up * offset2;
@@ -2545,19 +2545,19 @@ public class Track1Generator
                 {
                     info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                 }
-                WaterChunk.AddSegment(info);
+                segment.AddSegment(info);
             }
 
             ////also put on walls.
             if (altCheckers == true)
             {
-                WaterChunk._WallLeft._Type = Wall.WT_SOLID_RED;
-                WaterChunk._WallRight._Type = Wall.WT_SOLID_RED;
+                segment._WallLeft._Type = Wall.WT_SOLID_RED;
+                segment._WallRight._Type = Wall.WT_SOLID_RED;
             }
             else
             {
-                WaterChunk._WallLeft._Type = Wall.WT_SOLID_WHITE;
-                WaterChunk._WallRight._Type = Wall.WT_SOLID_WHITE;
+                segment._WallLeft._Type = Wall.WT_SOLID_WHITE;
+                segment._WallRight._Type = Wall.WT_SOLID_WHITE;
             }
             altCheckers = !altCheckers;
 
@@ -2565,18 +2565,18 @@ public class Track1Generator
             if (i == 0)
             {
                 //first one has start cap
-                WaterChunk._WallLeft.StartCap = true;
-                WaterChunk._WallRight.EndCap = true;
+                segment._WallLeft.StartCap = true;
+                segment._WallRight.EndCap = true;
             }
 
             if (i == ChunkCount - 1)
             {
                 //last one has end cap
-                WaterChunk._WallLeft.EndCap = true;
-                WaterChunk._WallRight.StartCap = true;
+                segment._WallLeft.EndCap = true;
+                segment._WallRight.StartCap = true;
             }
 
-            returnChunk.AddTrackSegment(WaterChunk);
+            returnChunk.AddTrackSegment(segment);
         }
 
         MainScript.AddChunk(returnChunk);
@@ -2664,14 +2664,14 @@ public class Track1Generator
 
             Vector3 offset = Vector3.up * back.y;
             //accumulate and deploy next chunk
-            TrackSegment WaterChunk = new TrackSegment();
-            WaterChunk.order = i + 1 + LS.order;
-            LastPercent = WaterChunk.AITargetPercent = 0.25f + LastPercent * .5f;
-            WaterChunk.Type = TrackSegment.TS_LONG_HILLS;
-            WaterChunk.SegmentStart = i == 0;
-            WaterChunk.SegmentEnd = (i + 1) == ChunkCount;
-            WaterChunk.Difficulty = Difficulty;
-            WaterChunk.order = LS.order + i+1;
+            TrackSegment segment = new TrackSegment();
+            segment.order = i + 1 + LS.order;
+            LastPercent = segment.AITargetPercent = 0.25f + LastPercent * .5f;
+            segment.Type = TrackSegment.TS_LONG_HILLS;
+            segment.SegmentStart = i == 0;
+            segment.SegmentEnd = (i + 1) == ChunkCount;
+            segment.Difficulty = Difficulty;
+            segment.order = LS.order + i+1;
 
             //one side is just above the height of another
             Vector3 Start1 = StartD + Vector3.up * oneHeight1;
@@ -2701,19 +2701,19 @@ public class Track1Generator
                     info._Type = TrackSegment.SegmentVertexInfo.TS_ASFAULT;
                 }
 
-                WaterChunk.AddSegment(info);
+                segment.AddSegment(info);
             }
 
             ////also put on walls.
             if (altCheckers == true)
             {
-                WaterChunk._WallLeft._Type = Wall.WT_SOLID_RED;
-                WaterChunk._WallRight._Type = Wall.WT_SOLID_RED;
+                segment._WallLeft._Type = Wall.WT_SOLID_RED;
+                segment._WallRight._Type = Wall.WT_SOLID_RED;
             }
             else
             {
-                WaterChunk._WallLeft._Type = Wall.WT_SOLID_WHITE;
-                WaterChunk._WallRight._Type = Wall.WT_SOLID_WHITE;
+                segment._WallLeft._Type = Wall.WT_SOLID_WHITE;
+                segment._WallRight._Type = Wall.WT_SOLID_WHITE;
             }
             altCheckers = !altCheckers;
 
@@ -2721,18 +2721,18 @@ public class Track1Generator
             if (i == 0)
             {
                 //first one has start cap
-                WaterChunk._WallLeft.StartCap = true;
-                WaterChunk._WallRight.EndCap = true;
+                segment._WallLeft.StartCap = true;
+                segment._WallRight.EndCap = true;
             }
 
             if (i == ChunkCount - 1)
             {
                 //last one has end cap
-                WaterChunk._WallLeft.EndCap = true;
-                WaterChunk._WallRight.StartCap = true;
+                segment._WallLeft.EndCap = true;
+                segment._WallRight.StartCap = true;
             }
 
-            returnChunk.AddTrackSegment(WaterChunk);
+            returnChunk.AddTrackSegment(segment);
         }
 
         MainScript.AddChunk(returnChunk);
@@ -2819,16 +2819,16 @@ public class Track1Generator
             Vector3 Start = Center + back * (perc1 * (float)ChunkCount * 4.5f);
             Vector3 End = Center + back * (perc2 * (float)ChunkCount * 4.5f);
 
-            TrackSegment Chunk = new TrackSegment();
-            Chunk.order = i+1 + LS.order;
+            TrackSegment segment = new TrackSegment();
+            segment.order = i+1 + LS.order;
             // The AI target follows the sway around 0.5, by up to ±0.25 where the tube is fully
             // formed. It is set directly, not blended.
-            LastPercent = Chunk.AITargetPercent = 0.5f - left1 * .25f * min2 * min1;
-            Chunk.NoOffset = (Difficulty == 2);
-            Chunk.Type = TrackSegment.TS_LONG_WAVY_TUBE;
-            Chunk.SegmentStart = i == 0;
-            Chunk.SegmentEnd = (i + 1) == ChunkCount;
-            Chunk.Difficulty = Difficulty;
+            LastPercent = segment.AITargetPercent = 0.5f - left1 * .25f * min2 * min1;
+            segment.NoOffset = (Difficulty == 2);
+            segment.Type = TrackSegment.TS_LONG_WAVY_TUBE;
+            segment.SegmentStart = i == 0;
+            segment.SegmentEnd = (i + 1) == ChunkCount;
+            segment.Difficulty = Difficulty;
 
             TrackSegment.SegmentVertexInfo info = new TrackSegment.SegmentVertexInfo();
 
@@ -2884,7 +2884,7 @@ public class Track1Generator
 
                 }
 
-                Chunk.AddSegment(info);
+                segment.AddSegment(info);
             }
 
             // Only the end segments keep the alternating wall types. The tube body uses fixed
@@ -2893,17 +2893,17 @@ public class Track1Generator
             {
                 if (altCheckers == true)
                 {
-                    Chunk._WallRight._Type = Chunk._WallLeft._Type = Wall.WT_SOLID_RED;
+                    segment._WallRight._Type = segment._WallLeft._Type = Wall.WT_SOLID_RED;
                 }
                 else
                 {
-                    Chunk._WallRight._Type = Chunk._WallLeft._Type = Wall.WT_SOLID_WHITE;
+                    segment._WallRight._Type = segment._WallLeft._Type = Wall.WT_SOLID_WHITE;
                 }
             }
             else
             {
-                Chunk._WallRight._Type = Wall.WT_OPEN_RIGHT;
-                Chunk._WallLeft._Type = Wall.WT_OPEN_LEFT;
+                segment._WallRight._Type = Wall.WT_OPEN_RIGHT;
+                segment._WallLeft._Type = Wall.WT_OPEN_LEFT;
             }
             
             altCheckers = !altCheckers;
@@ -2912,11 +2912,11 @@ public class Track1Generator
             if (i == 0 || i == (ChunkCount-1))
             {
                 //first and last ones have caps on both ends
-                Chunk._WallLeft.StartCap = Chunk._WallLeft.EndCap = true;
-                Chunk._WallRight.EndCap = Chunk._WallRight.StartCap = true;
+                segment._WallLeft.StartCap = segment._WallLeft.EndCap = true;
+                segment._WallRight.EndCap = segment._WallRight.StartCap = true;
             }
 
-            returnChunk.AddTrackSegment(Chunk);
+            returnChunk.AddTrackSegment(segment);
         }
 
         MainScript.AddChunk(returnChunk);
