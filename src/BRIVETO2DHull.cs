@@ -373,10 +373,10 @@ public class BRIVETO2DHull
                     Debug.Log("Arc xyPrime: " + xyPrime.x + ", " + xyPrime.y);
                     float rxSquared = rx * rx;
                     float rySquared = ry * ry;
-                    float xySquared = xyPrime.x * xyPrime.x;
-                    float yxSquared = xyPrime.y * xyPrime.y;
+                    float xPrimeSquared = xyPrime.x * xyPrime.x;
+                    float yPrimeSquared = xyPrime.y * xyPrime.y;
 
-                    float centerFactor = Mathf.Sqrt((rxSquared*rySquared - rxSquared*yxSquared - rySquared*xySquared) / (rxSquared*yxSquared + rySquared*xySquared));
+                    float centerFactor = Mathf.Sqrt((rxSquared*rySquared - rxSquared*yPrimeSquared - rySquared*xPrimeSquared) / (rxSquared*yPrimeSquared + rySquared*xPrimeSquared));
                     Debug.Log("Arc centerFactor: " + centerFactor);
                     // Picks which of the two candidate centres is used, depending on the flags.
                     if (largeArc == sweep) centerFactor *= -1;

@@ -87,7 +87,6 @@ public class Beam : MonoBehaviour {
 					//ring up
 					if(spPos > 0){
 						ctrlPointDist = (Vector3)(splinePoints[spPos] - (splinePoints[spPos - 1]));
-						Vector3 up = Vector3.up;
 						// Side vector is horizontal, so a segment running straight up gives a zero
 						// right vector and a degenerate ring.
 						Vector3 right = new Vector3(ctrlPointDist.z, 0, -ctrlPointDist.x).normalized;
@@ -95,7 +94,7 @@ public class Beam : MonoBehaviour {
 						
 						for(int beamDirection = 0; beamDirection < RING_COUNT; beamDirection ++ ){
 							
-							Vector3 vertex = (Vector3)(splinePoints[spPos]) + (Quaternion.AngleAxis(0 + 0*1 + 180 * ((beamDirection*1.0f/((RING_COUNT-1)*1))), ctrlPointDist) * right);
+							Vector3 vertex = (Vector3)(splinePoints[spPos]) + (Quaternion.AngleAxis(180 * (beamDirection*1.0f/(RING_COUNT-1)), ctrlPointDist) * right);
 							
 							Vector2 uv = new Vector2(((float)(spPos))/((float)(splinePoints.Length-1)), beamDirection*1.0f / (RING_COUNT-1.0f));
 							uvs.Add(uv);
@@ -111,7 +110,7 @@ public class Beam : MonoBehaviour {
 						}
 						for(int beamDirection = 0; beamDirection < RING_COUNT; beamDirection ++ ){
 							
-							Vector3 vertex = (Vector3)(splinePoints[spPos]) + (Quaternion.AngleAxis(180 + 0*1 + 180 * ((beamDirection*1.0f/((RING_COUNT-1)*1))), ctrlPointDist) * right);
+							Vector3 vertex = (Vector3)(splinePoints[spPos]) + (Quaternion.AngleAxis(180 + 180 * (beamDirection*1.0f/(RING_COUNT-1)), ctrlPointDist) * right);
 							
 							Vector2 uv = new Vector2(((float)(spPos))/((float)(splinePoints.Length-1)), beamDirection*1.0f / (RING_COUNT-1.0f));
 							uvs.Add(uv);
@@ -131,7 +130,6 @@ public class Beam : MonoBehaviour {
 						// one.
 						vertCount = vertices.Count;
 						ctrlPointDist = (Vector3)(splinePoints[spPos + 1] - (splinePoints[spPos]));
-						Vector3 up = Vector3.up;
 						Vector3 right = new Vector3(ctrlPointDist.z, 0, -ctrlPointDist.x).normalized;
 						Vector3 ctr = Quaternion.AngleAxis(90, ctrlPointDist) * right;
 						
@@ -140,13 +138,13 @@ public class Beam : MonoBehaviour {
 							Vector3 vertex = Vector3.zero;
 							
 							if(beamDirection == 0){
-								vertex = (Vector3)(splinePoints[spPos]) + (Vector3)right;
+								vertex = (Vector3)(splinePoints[spPos]) + right;
 							}
 							if(beamDirection == 1){
-								vertex = (Vector3)(splinePoints[spPos]) + (Vector3)ctr;
+								vertex = (Vector3)(splinePoints[spPos]) + ctr;
 							}
 							if(beamDirection == 2){
-								vertex = (Vector3)(splinePoints[spPos]) - (Vector3)right;
+								vertex = (Vector3)(splinePoints[spPos]) - right;
 							}
 							Vector2 uv = new Vector2(((float)(spPos))/((float)(splinePoints.Length-1)), beamDirection*1.0f /  (RING_COUNT-1.0f));
 							uvs.Add(uv);
@@ -164,13 +162,13 @@ public class Beam : MonoBehaviour {
 							Vector3 vertex = Vector3.zero;
 							
 							if(beamDirection == 0){
-								vertex = (Vector3)(splinePoints[spPos]) - (Vector3)right;
+								vertex = (Vector3)(splinePoints[spPos]) - right;
 							}
 							if(beamDirection == 1){
-								vertex = (Vector3)(splinePoints[spPos]) - (Vector3)ctr;
+								vertex = (Vector3)(splinePoints[spPos]) - ctr;
 							}
 							if(beamDirection == 2){
-								vertex = (Vector3)(splinePoints[spPos]) + (Vector3)right;
+								vertex = (Vector3)(splinePoints[spPos]) + right;
 							}
 							Vector2 uv = new Vector2(((float)(spPos))/((float)(splinePoints.Length-1)), beamDirection*1.0f /  (RING_COUNT-1.0f));
 							uvs.Add(uv);
@@ -218,12 +216,11 @@ public class Beam : MonoBehaviour {
 						ctrlPointDist *= 0.5f;
 					}
 					
-					Vector3 up = Vector3.up;
 					Vector3 right = new Vector3(ctrlPointDist.z, 0, -ctrlPointDist.x).normalized;
 					Vector3 forward = Quaternion.AngleAxis(90, ctrlPointDist) * right;
 						
 					for(int beamDirection = 0; beamDirection < RING_COUNT; beamDirection ++ ){				
-						Vector3 vertex = (Vector3)(splinePoints[spPos]) + (Quaternion.AngleAxis(0 + 0*1 + 180 * ((beamDirection*1.0f/((RING_COUNT-1)*1))), ctrlPointDist) * right);
+						Vector3 vertex = (Vector3)(splinePoints[spPos]) + (Quaternion.AngleAxis(180 * (beamDirection*1.0f/(RING_COUNT-1)), ctrlPointDist) * right);
 						Vector2 uv = new Vector2(((float)(spPos))/((float)(splinePoints.Length-1)), beamDirection*1.0f / (RING_COUNT-1.0f));
 						uvs.Add(uv);
 						vertices.Add(vertex - 0.5f*forward);
@@ -235,7 +232,7 @@ public class Beam : MonoBehaviour {
 						normals.Add((Vector3)splinePoints[spPos]);//uneeded time colors!		
 					}
 					for(int beamDirection = 0; beamDirection < RING_COUNT; beamDirection ++ ){				
-						Vector3 vertex = (Vector3)(splinePoints[spPos]) + (Quaternion.AngleAxis(180 + 0*1 + 180 * ((beamDirection*1.0f/((RING_COUNT-1)*1))), ctrlPointDist) * right);
+						Vector3 vertex = (Vector3)(splinePoints[spPos]) + (Quaternion.AngleAxis(180 + 180 * (beamDirection*1.0f/(RING_COUNT-1)), ctrlPointDist) * right);
 						Vector2 uv = new Vector2(((float)(spPos))/((float)(splinePoints.Length-1)), beamDirection*1.0f / (RING_COUNT-1.0f));
 						uvs.Add(uv);
 						vertices.Add(vertex + forward * 1.5f);

@@ -137,9 +137,8 @@ public class MainScript : Photon.MonoBehaviour
             {
                 seed = System.Convert.ToInt32(RandomSeed);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var exs = ex.ToString();
                 seed = -1;
             }
 
@@ -185,9 +184,8 @@ public class MainScript : Photon.MonoBehaviour
         {
             seed = System.Convert.ToInt32(s);
         }
-        catch (Exception ex)
+        catch (Exception)
         {
-            var exs = ex.ToString();
             seed = -1;
         }
 
@@ -320,9 +318,7 @@ public class MainScript : Photon.MonoBehaviour
 
         running.Sort((p1, p2) =>
         {
-            
-            float com = p1.PercentComplete;
-            return p2.PercentComplete.CompareTo(com);
+            return p2.PercentComplete.CompareTo(p1.PercentComplete);
         });
 
         for (int i = 0; i < finished.Count; ++i)
@@ -365,8 +361,7 @@ public class MainScript : Photon.MonoBehaviour
 
         running.Sort((p1, p2) => 
         {
-            float com = p1.PercentComplete;
-            return p2.PercentComplete.CompareTo(com);
+            return p2.PercentComplete.CompareTo(p1.PercentComplete);
         });
 
         for (int i = 0; i < finished.Count; ++i)

@@ -627,12 +627,10 @@ public class Walls : MonoBehaviour {
             Vector3 begSide = BRIVETOMath.ToVector3(wall.Begin);
             Vector3 midSide = Vector3.Lerp(begSide, BRIVETOMath.ToVector3(wall.End), 0.5f);
 
-            Vector3 begDown = begRight;
             // This is the horizontal axis perpendicular to Right. It serves as the axis for the
             // tube cross-section.
-            begDown = Vector3.Cross(Vector3.up, begRight).normalized;
-            Vector3 midDown = midRight;
-            midDown = Vector3.Cross(Vector3.up, midRight).normalized;
+            Vector3 begDown = Vector3.Cross(Vector3.up, begRight).normalized;
+            Vector3 midDown = Vector3.Cross(Vector3.up, midRight).normalized;
 
             int num = 12;
             // These offsets lift the tube centre by one radius, rotating Right 90 degrees about
@@ -697,9 +695,7 @@ public class Walls : MonoBehaviour {
             begSide = Vector3.Lerp(BRIVETOMath.ToVector3(wall.Begin), midSide, 0.5f);
 
 
-            begDown = begRight;
             begDown = Vector3.Cross(Vector3.up, begRight).normalized;
-            midDown = midRight;
             midDown = Vector3.Cross(Vector3.up, midRight).normalized;
 
             num = 12;
